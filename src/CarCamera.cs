@@ -126,6 +126,11 @@ public class CarCamera : MonoBehaviour
 		
     void LateUpdate()
     {
+        // A race picks its car in the next FixedUpdate; until then there is none to follow.
+        if (!mmn.mainMenu && flagSetCar==0)
+        {
+            return;
+        }
         if (mmn.mainMenu)
         {
             LetsStop = 0;

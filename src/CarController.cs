@@ -599,20 +599,8 @@ public class CarController : MonoBehaviour
 
  		current_point = 0;
 		
-		if (mmn.GameStatus != 7){
 	    ccm = GameObject.Find("Main Camera").GetComponent<CarCamera>();
-	    ccm.flagSetCar = 0;
-	    ccm.current_point = 0;
-		// timeonPoint, frozPos, timeBarrier and TimeLockHelper feed the stuck recovery in
-		// FixedUpdate and must start cleared.
-		dAngle = 0; lKadr = 0; timeonPoint = 0; pointforTime = 0; frozPos = new Vector3(0f,0f,0f); timeBarrier = 0; throttleInput = 0;
-		drivetrain.throttleInput = 0; drivetrain.slipRatio = 0;
-		TimeLockHelper = 0;
 		body = transform.rigidbody;
-		if (rigidbody.velocity.magnitude > 0.2f)
-			body.AddForce(-rigidbody.velocity ,ForceMode.VelocityChange);
-		Ufo_Finished = 0;
-		
 		//// damage ////
 		switch (mmn.choosenCar){
 			case 1: DScores = GameObject.Find("Renault").GetComponent<CarDamage2>();
@@ -624,6 +612,18 @@ public class CarController : MonoBehaviour
 			case 4: DScores3 = GameObject.Find("audi").GetComponent<AudiDamage>();
 				DScores3.TouchesScore = 0; break;
 		}
+		if (mmn.GameStatus != 7){
+	    ccm.flagSetCar = 0;
+	    ccm.current_point = 0;
+		// timeonPoint, frozPos, timeBarrier and TimeLockHelper feed the stuck recovery in
+		// FixedUpdate and must start cleared.
+		dAngle = 0; lKadr = 0; timeonPoint = 0; pointforTime = 0; frozPos = new Vector3(0f,0f,0f); timeBarrier = 0; throttleInput = 0;
+		drivetrain.throttleInput = 0; drivetrain.slipRatio = 0;
+		TimeLockHelper = 0;
+		if (rigidbody.velocity.magnitude > 0.2f)
+			body.AddForce(-rigidbody.velocity ,ForceMode.VelocityChange);
+		Ufo_Finished = 0;
+		
 		diveInto = 0;
 		// Director 1 means the car is moving forward along the track.
 		lastCrossed = 0; lastWritten = 0; lastUFOspot = 0; Director = 1;
@@ -933,8 +933,7 @@ public class CarController : MonoBehaviour
 
 			transform.eulerAngles = new Vector3(x_,y_,z_);
 
-			// All three coordinates read UFOCoord[0].
-			T_G[mmn.choosenUFO - 1].transform.position = new Vector3(mmn.UFOCoord[0],mmn.UFOCoord[0] + 3,mmn.UFOCoord[0]);			
+			T_G[mmn.choosenUFO - 1].transform.position = new Vector3(mmn.UFOCoord[0],mmn.UFOCoord[1] + 3,mmn.UFOCoord[2]);			
         	
 			}
         	// Unpauses. TimeAnchor is the race start used for all elapsed times, and it is kept

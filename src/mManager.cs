@@ -192,8 +192,8 @@ public class mManager : MonoBehaviour {
  		  // the trail ends.
  		  theWriter.WriteLine(cCmr.current_point);
 		  // Writes the 40 most recent trail points, newest first, from current_point down to
-		  // current_point-39. current_point must be at least 39, or the index goes negative.
-		  for(int i=cCmr.current_point;i >cCmr.current_point-40;i--){
+		  // current_point-39, or down to 0 for a shorter trail.
+		  for(int i=cCmr.current_point;i >cCmr.current_point-40 && i >= 0;i--){
 		  	theWriter.WriteLine(cCmr.trassa_points[i]);
 		  }
     		  // Flush and Close must both run before Application.Quit, which follows this call, or
@@ -202,7 +202,78 @@ public class mManager : MonoBehaviour {
     		  theWriter.Close();
     		   
 		}
+		/// <summary>
+		/// Reads "savedData.bak" back line by line in SaveTrek's order and resumes that race as
+		/// New Game starts one, but with GameStatus 7 and RestoreRun 1, so that the car, the rival,
+		/// the clock, the carving and the camera are put back. The file is removed, so the next
+		/// start opens the menu.
+		/// </summary>
+		void LoadTrek() {
+  		  StreamReader theReader = new StreamReader("savedData.bak");
+  		  this.choosenCar = System.Convert.ToInt32(theReader.ReadLine());
+  		  cCtr = avaliableCars[choosenCar-1].GetComponent<CarController>();
+  		  cCmr = GameObject.Find("Main Camera").GetComponent<CarCamera>();
+ 		  cCtr.diveInto = (int)NextValue(theReader);
+		  cCtr.lastCrossed = (int)NextValue(theReader);
+		  cCtr.lastWritten = (int)NextValue(theReader);
+		  cCtr.lastUFOspot = (int)NextValue(theReader);
+ 		  cCtr.prStatus = (int)NextValue(theReader);
+ 		  cCtr.brake = NextValue(theReader);
+ 		  cCtr.throttle = NextValue(theReader);
+ 		  cCtr.throttleInput = NextValue(theReader);
+ 		  cCtr.steering = NextValue(theReader);
+ 		  cCtr.lastShiftTime = NextValue(theReader);
+ 		  cCtr.handbrake = NextValue(theReader);
+    	 	  cCtr.slower = (int)NextValue(theReader);
+    		  cCtr.step_ = (int)NextValue(theReader);
+    		  cCtr.Ufo_Finished = (int)NextValue(theReader);
+    		  cCtr.kadr = (int)NextValue(theReader);
+    		  cCtr.inmm = (int)NextValue(theReader);
+ 		  cCtr.trassaLength = (int)NextValue(theReader);
+ 		  cCtr.PreviousX = (int)NextValue(theReader);
+		  cCtr.PreviousZ = (int)NextValue(theReader);
+		  cCtr.current_point = (int)NextValue(theReader);
+    		  cCtr.nearest_ = (int)NextValue(theReader);
+    		  colorElement = (int)NextValue(theReader);
+    		  cCtr.Director = (int)NextValue(theReader);
+    		  CarCondition = NextValue(theReader);
+    		  cCtr.lastPlayerSpot = (int)NextValue(theReader);
+    		  cCtr.SpecialPartsSign = (int)NextValue(theReader);
+    		  cCtr.TimeAnchor = NextValue(theReader);
+    		  cCtr.FinishNear = (int)NextValue(theReader);
+    		  cCtr.ScoreRace = (int)NextValue(theReader);
+    		  cCtr.kadr_ = (int)NextValue(theReader);
+    		  cCtr.ReturnTime = NextValue(theReader);
+    		  // The car's position and Euler angles, as the restore path reads them.
+    		  for(int i=1;i<7;i++) playerSettings[i] = theReader.ReadLine();
+    		  choosenUFO = (int)NextValue(theReader);
+    		  for(int i=0;i<6;i++) UFOCoord[i] = NextValue(theReader);
+    		  for(int i=0;i<4;i++) CarRotation[i] = NextValue(theReader);
+    		  for(int i=0;i<4;i++) CamRotation[i] = NextValue(theReader);
+ 		  cCmr.current_point = (int)NextValue(theReader);
+		  for(int i=cCmr.current_point;!theReader.EndOfStream;i--){
+		  	cCmr.trassa_points[i] = NextValue(theReader);
+		  }
+    		  theReader.Close();
+    		  File.Delete("savedData.bak");
+
+		  puskNum++;
+		  GameStatus = 7;
+		  RestoreRun = 1;
+		  mainMenu = false;
+		  playerSettings[0] = colorElement.ToString();
+		  for(int i=0;i< avaliableCars.Length;i++) {
+		  	avaliableCars[i].active = choosenCar == i+1;
+		  }
+		}
+
+		float NextValue(StreamReader theReader) {
+		  return System.Convert.ToSingle(theReader.ReadLine());
+		}
+
 		void Update () {
+			  // A race saved on quitting is resumed once every object has started.
+			  if (puskNum == 0 && File.Exists("savedData.bak")) LoadTrek();
 			  // GetKey stays true while Escape is held, so this keeps reopening the quit dialog
 			  // every frame until the key is released.
 			  if (Input.GetKey("escape")) confirmDialog = true;	
