@@ -132,7 +132,7 @@ public static class Scene
         body.mass = 1500f;
         body.inertiaTensor = new Vector3(2800f, 3000f, 750f);
         CarController controller = car.AddComponent<CarController>();
-        car.AddComponent(damage);
+        Placeholders(car.AddComponent(damage));
         GameObject details = Child(car, partsRoot);
         foreach (string part in parts.Split(' '))
         {
@@ -148,6 +148,8 @@ public static class Scene
             GameObject w = Child(car, wheelNames[i]);
             w.transform.localPosition = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, -0.2f, i < 2 ? 1.3f : -1.3f);
             wheels[i] = w.AddComponent<Wheel>();
+            // The front wheels steer, the rear ones hold the handbrake.
+            wheels[i].maxSteeringAngle = i < 2 ? 28f : 0f;
             wheels[i].handbrakeFrictionTorque = i < 2 ? 0f : 3000f;
         }
         GameObject centre = Child(car, "CenterOfMass");
@@ -157,7 +159,7 @@ public static class Scene
         controller.T_G = rivals;
 
         Drivetrain drivetrain = car.GetComponent<Drivetrain>();
-        drivetrain.gearRatios = new[] { -2.9f, 0f, 2.66f, 1.78f, 1.3f, 1f, 0.74f };
+        drivetrain.gearRatios = new[] { -2.9f, 0f, 1.5f, 1.2f, 1f, 0.85f, 0.75f };
         drivetrain.poweredWheels = new[] { wheels[2], wheels[3] };
         for (int axle = 0; axle < 2; axle++)
         {
@@ -173,12 +175,15 @@ public static class Scene
         return car;
     }
 
-    /// <summary>Textures and clips named after their fields, and plain styles.</summary>
+    /// <summary>Textures and clips named after their fields, plain styles, and empty lists where
+    /// the inspector holds none.</summary>
     static void Placeholders(Component c)
     {
         foreach (FieldInfo f in c.GetType().GetFields())
         {
-            if (f.FieldType == typeof(Texture))
+            if (f.FieldType.IsArray && f.GetValue(c) == null)
+                f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+            else if (f.FieldType == typeof(Texture))
                 f.SetValue(c, new Texture { name = f.Name });
             else if (f.FieldType == typeof(AudioClip))
                 f.SetValue(c, new AudioClip { name = f.Name });

@@ -13,7 +13,7 @@ public class Wheel : MonoBehaviour
 	public float suspensionRate = 45000f;
 	public float damping = 3000f;
 	public float inertia = 2.2f;
-	public float grip = 1.1f;
+	public float grip = 1.5f;
 	// Slip ratio (along) and side speed over forward speed (across) at which the tyre force peaks.
 	public float peakSlipRatio = 0.1f;
 	public float peakSlipAngle = 0.15f;
