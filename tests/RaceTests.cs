@@ -102,6 +102,20 @@ public class RaceTests
     }
 
     [Fact]
+    public void AFinishSlowerThanTheWholeTableLeavesItAsItWas()
+    {
+        string fast = string.Concat(Enumerable.Range(1, 10).Select(i => "Fast" + i + "\n5\n300\n"));
+        using (Game g = new Game(d => File.WriteAllText(Path.Combine(d, "results4.tr"), fast)))
+        {
+            g.Run("focus chatField", "type Bob");
+            g.Start(4, "UFO2");
+            g.Run("hold Up 700");
+            Assert.Contains("Congratulation! You are the WINNER!    time: ", g.Screen);
+            Assert.Equal(fast, File.ReadAllText("results4.tr"));
+        }
+    }
+
+    [Fact]
     public void FinishingAfterTheRivalShowsTheRivalWonText()
     {
         using (Game g = new Game())

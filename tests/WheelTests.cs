@@ -60,14 +60,25 @@ public class WheelTests
     }
 
     [Fact]
-    public void DriveTorqueSpinsTheWheelsAndMovesTheCarForward()
+    public void DriveTorqueOnThePoweredWheelsMovesTheCarForwardAndRaisesTheRpm()
     {
-        for (int i = 0; i < 100; i++)
+        // The menu is only looked up by the drivetrain; it stays in the main menu.
+        new GameObject("ControlCenter").AddComponent<mManager>().enabled = false;
+        Drivetrain drivetrain = body.gameObject.AddComponent<Drivetrain>();
+        drivetrain.gearRatios = new[] { -2.9f, 0f, 2.66f, 1.78f };
+        drivetrain.poweredWheels = new[] { wheels[2], wheels[3] };
+        drivetrain.automatic = false;
+        drivetrain.gear = 3;
+        Frames(1);
+        float idle = drivetrain.rpm;
+        for (int i = 0; i < 250; i++)
         {
-            wheels[2].driveTorque = wheels[3].driveTorque = 1200f;
+            drivetrain.throttle = 1f;
             Frames(1);
         }
-        Assert.True(body.velocity.z > 3f);
+        Assert.True(body.velocity.z > 8f);
+        Assert.True(Mathf.Abs(body.velocity.x) < 0.01f);
+        Assert.True(drivetrain.rpm > idle + 500f);
         Assert.True(wheels[2].angularVelocity * wheels[2].radius > body.velocity.z);
         Assert.InRange(wheels[2].slipRatio, 0f, 0.2f);
     }
