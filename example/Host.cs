@@ -25,7 +25,7 @@ public class Host
     {
         output.Clear();
         string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        string rest = line.Trim().Length > w[0].Length ? line.Trim().Substring(w[0].Length).Trim() : "";
+        string rest = w.Length > 1 ? line.Trim().Substring(w[0].Length).Trim() : "";
         switch (w.Length == 0 ? "" : w[0])
         {
             case "frames": Frames(int.Parse(w[1])); break;
