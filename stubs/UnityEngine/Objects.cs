@@ -337,9 +337,9 @@ namespace UnityEngine
         public bool loop;
         public float volume = 1f;
         public float pitch = 1f;
-        public bool isPlaying;
 
-        public void Play() { isPlaying = true; }
+        /// <summary>Nothing is played.</summary>
+        public void Play() { }
     }
 
     public class Camera : Behaviour

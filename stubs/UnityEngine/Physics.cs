@@ -16,7 +16,6 @@ namespace UnityEngine
         public Vector3 centerOfMass;
         /// <summary>Diagonal of the inertia tensor about the centre of mass, in the body's axes.</summary>
         public Vector3 inertiaTensor = Vector3.one;
-        public bool useGravity = true;
         public float maxAngularVelocity = 7f;
 
         Vector3 force, torque;
@@ -77,7 +76,7 @@ namespace UnityEngine
         /// then move and turn the body about its centre of mass.</summary>
         internal void Step(float dt)
         {
-            velocity += (force / mass + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
+            velocity += (force / mass + Physics.gravity) * dt;
             angularVelocity += WorldInertia(torque, true) * dt;
             if (angularVelocity.magnitude > maxAngularVelocity)
             {
