@@ -16,7 +16,7 @@ public class MenuTests
         using (Game g = new Game(d => Table(d, 3, "Three")))
         {
             string screen = g.Screen;
-            Assert.Contains("CANYON RACES", screen);
+            Assert.Contains(Game.Menu.BigLet, screen);
             Assert.Contains("Welcome to the competition!", screen);
             Assert.Contains("Box (40, 208, 140, 20) Three1", screen);
             Assert.Contains("Box (185, 208, 65, 20) 21.5", screen);
