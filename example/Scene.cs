@@ -28,7 +28,8 @@ public static class Scene
         ground.transform.position = new Vector3(0f, 10.8f, 0f);
         TerrainData data = new TerrainData();
         data.heightmapResolution = 513;
-        data.size = new Vector3(500f, 200f, 500f);
+        // One metre a height sample, as the carving takes a sample for a metre.
+        data.size = new Vector3(512f, 200f, 512f);
         data.SetAlphamapResolution(128, 2);
         float[,] heights = new float[513, 513];
         for (int z = 0; z < 513; z++)

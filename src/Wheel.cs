@@ -11,7 +11,7 @@ public class Wheel : MonoBehaviour
 	public float radius = 0.34f;
 	public float suspensionTravel = 0.2f;
 	public float suspensionRate = 45000f;
-	public float damping = 3000f;
+	public float damping = 4500f;
 	public float inertia = 2.2f;
 	public float grip = 1.5f;
 	// Slip ratio (along) and side speed over forward speed (across) at which the tyre force peaks.

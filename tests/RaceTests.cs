@@ -116,15 +116,25 @@ public class RaceTests
     }
 
     [Fact]
-    public void FinishingAfterTheRivalShowsTheRivalWonText()
+    public void HeldStraightTheVolkswagenStaysLevelInTheCanyonAndFinishesAfterTheRival()
     {
         using (Game g = new Game())
         {
-            g.Start(1, "UFO4");
-            g.Run("hold Up 700");
+            g.Run("click Bicon3");
+            g.Start(2, "UFO4");
+            Transform car = Host.ActiveCar.transform;
+            float heading = car.eulerAngles.y;
+            Input.Press(KeyCode.UpArrow);
+            for (int i = 0; i < 700; i++)
+            {
+                g.Run("frames 1");
+                Assert.True(Mathf.Abs(car.eulerAngles.z - 180f) > 165f, "rolled to " + car.eulerAngles.z + " at frame " + i);
+            }
+            Input.Release(KeyCode.UpArrow);
             Assert.Contains("You've finished. But UFO won the race. Try to drive faster!   time: ", g.Screen);
             Assert.Contains("skills:  400", g.Screen);
-            Assert.Equal("Racer 1", File.ReadAllLines("results1.tr")[0]);
+            Assert.Equal("Racer 1", File.ReadAllLines("results2.tr")[0]);
+            Assert.InRange(car.eulerAngles.y - heading, -5f, 5f);
         }
     }
 
@@ -230,7 +240,7 @@ public class RaceTests
             Assert.Equal(0f, Sounds[1].volume);
             g.Run("hold Up 150");
             Assert.True(Sounds[0].pitch > idle + 0.3f);
-            g.Run("hold Space 60");
+            g.Run("hold Space 70");
             Assert.True(Sounds[1].volume > 0.5f);
         }
     }

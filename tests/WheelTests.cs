@@ -137,4 +137,28 @@ public class WheelTests
         Assert.True(wheels[0].transform.position.y > wheels[1].transform.position.y + 0.02f);
         Assert.True(wheels[0].compression < wheels[1].compression);
     }
+
+    [Fact]
+    public void ARolledCarComesBackLevelOnItsAntiRollBarsWithinASecond()
+    {
+        // The menu gives the bars the Volkswagen's stiffness; it stays in the main menu.
+        mManager menu = new GameObject("ControlCenter").AddComponent<mManager>();
+        menu.enabled = false;
+        menu.choosenCar = 2;
+        for (int axle = 0; axle < 2; axle++)
+        {
+            AntiRollBar bar = body.gameObject.AddComponent<AntiRollBar>();
+            bar.wheel1 = wheels[axle * 2];
+            bar.wheel2 = wheels[axle * 2 + 1];
+        }
+        Roll(20f);
+        body.angularVelocity = body.transform.forward;
+        Frames(50);
+        for (int i = 0; i < 25; i++)
+        {
+            Frames(1);
+            float roll = body.transform.eulerAngles.z;
+            Assert.True(Mathf.Min(roll, 360f - roll) < 0.5f, "rolled " + roll);
+        }
+    }
 }
