@@ -132,6 +132,9 @@ public static class Scene
         Rigidbody body = car.AddComponent<Rigidbody>();
         body.mass = 1500f;
         body.inertiaTensor = new Vector3(2800f, 3000f, 750f);
+        BoxCollider shape = car.AddComponent<BoxCollider>();
+        shape.center = new Vector3(0f, 0.25f, 0f);
+        shape.size = new Vector3(1.8f, 1.2f, 4.2f);
         CarController controller = car.AddComponent<CarController>();
         Placeholders(car.AddComponent(damage));
         GameObject details = Child(car, partsRoot);

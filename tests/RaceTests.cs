@@ -9,6 +9,21 @@ public class RaceTests
 
     static AudioSource[] Sounds { get { return Host.ActiveCar.transform.GetComponentsInChildren<AudioSource>().Where(a => a.name == "audio").ToArray(); } }
 
+    /// <summary>How far the car's deepest box corner is under the terrain's surface.</summary>
+    static float Sunk()
+    {
+        Transform car = Host.ActiveCar.transform;
+        BoxCollider box = car.GetComponent<BoxCollider>();
+        Terrain ground = Terrain.activeTerrain;
+        float most = 0f;
+        for (int i = 0; i < 8; i++)
+        {
+            Vector3 corner = car.position + car.rotation * (box.center + Vector3.Scale(new Vector3(i % 2 - 0.5f, i / 2 % 2 - 0.5f, i / 4 - 0.5f), box.size));
+            most = Mathf.Max(most, ground.SampleHeight(corner) + ground.transform.position.y - corner.y);
+        }
+        return most;
+    }
+
     [Fact]
     public void NewGameStartsTheChosenRaceAndTheKeysDriveTheCar()
     {
@@ -191,6 +206,62 @@ public class RaceTests
                 Assert.Contains("Sorry! Mission is failed!", g.Screen);
                 Assert.True(car.rigidbody.velocity.magnitude < 0.3f);
             }
+        }
+    }
+
+    /// <summary>Drives a little way into the canyon on track 3, stops, and sets the car down at rest
+    /// beside the carve point two behind, offset to the right and rolled.</summary>
+    static CarController SetDown(Game g, float right, float roll, float height)
+    {
+        g.Start(3, "UFO4");
+        g.Run("hold Up 200", "hold Down 60", "frames 100");
+        CarController car = Game.Car;
+        Vector3 point = new Vector3(car.all_positions[car.lastCrossed - 2, 0], 0f, car.all_positions[car.lastCrossed - 2, 1]) + Forward(150f) * right;
+        car.transform.position = new Vector3(point.x, Terrain.activeTerrain.SampleHeight(point) + 10.8f + height, point.z);
+        car.transform.rotation = Quaternion.Euler(0, 60, roll);
+        car.rigidbody.velocity = car.rigidbody.angularVelocity = Vector3.zero;
+        return car;
+    }
+
+    [Fact]
+    public void AnOverturnedCarRestsOnItsRoofOnTheGroundUntilTheRaceIsLost()
+    {
+        using (Game g = new Game())
+        {
+            g.Run("click Bicon");
+            CarController car = SetDown(g, 0f, 180f, 1.5f);
+            for (int i = 0; i < 400 && !Game.Menu.mainMenu; i++)
+            {
+                g.Run("frames 1");
+                Assert.True(Sunk() < 0.05f, "sunk " + Sunk() + " at frame " + i);
+            }
+            Assert.Contains("Sorry! Mission is failed!", g.Screen);
+            Assert.Equal(100f, Game.Menu.CarCondition);
+            Assert.InRange(car.transform.eulerAngles.z, 150f, 210f);
+            Assert.True(car.transform.position.y > 18f);
+        }
+    }
+
+    [Fact]
+    public void ACarStalledTiltedAgainstTheWallIsPushedFreeWhenUpIsPressed()
+    {
+        using (Game g = new Game())
+        {
+            g.Run("click Bicon4");
+            // Across the foot of the right wall, 20 degrees over, where it comes to rest.
+            CarController car = SetDown(g, 2.4f, 20f, 1f);
+            g.Run("frames 50");
+            Assert.InRange(car.transform.eulerAngles.z, 13f, 80f);
+            Assert.True(car.rigidbody.velocity.magnitude < 0.2f);
+            Assert.True(Sunk() < 0.05f);
+            Assert.Equal(0f, car.Check_Time);
+
+            Vector3 stuck = car.transform.position;
+            g.Run("hold Up 2");
+            Assert.True(car.Check_Time > 0f);
+            g.Run("hold Up 10");
+            Assert.True(car.rigidbody.velocity.magnitude > 1f);
+            Assert.True((car.transform.position - stuck).magnitude > 1f);
         }
     }
 

@@ -1,6 +1,7 @@
-// Stand-in for the game engine: rigid bodies moved by a plain fixed-step integrator, rays cast
-// against the active terrain's heights, the terrain's height and alpha maps, and the collision data
-// that the host hands to OnCollisionEnter. There is no other collision detection.
+// Stand-in for the game engine: rigid bodies moved by a plain fixed-step integrator, a body's box
+// collider held on the active terrain's surface at its corners, rays cast against the terrain's
+// heights, the terrain's height and alpha maps, and the collision data that the host hands to
+// OnCollisionEnter. There is no contact between bodies and no collision message of its own.
 using System;
 
 namespace UnityEngine
@@ -83,6 +84,12 @@ namespace UnityEngine
                 angularVelocity = angularVelocity.normalized * maxAngularVelocity;
             }
             force = torque = Vector3.zero;
+            BoxCollider box = GetComponent<BoxCollider>();
+            Terrain ground = Terrain.activeTerrain;
+            if (box != null && ground != null)
+            {
+                Touch(box, ground, dt);
+            }
             Vector3 com = worldCenterOfMass + velocity * dt;
             float angle = angularVelocity.magnitude * dt * Mathf.Rad2Deg;
             if (angle > 0f)
@@ -90,7 +97,100 @@ namespace UnityEngine
                 transform.rotation = (Quaternion.AngleAxis(angle, angularVelocity) * transform.rotation).Normalized();
             }
             transform.position = com - transform.rotation * centerOfMass;
+            if (box != null && ground != null)
+            {
+                HoldOut(box, ground);
+            }
         }
+
+        const float friction = 0.8f;
+
+        /// <summary>The box's corners in world space.</summary>
+        Vector3[] Corners(BoxCollider box)
+        {
+            Vector3[] corners = new Vector3[8];
+            for (int i = 0; i < 8; i++)
+            {
+                Vector3 half = new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? -0.5f : 0.5f, (i & 4) == 0 ? -0.5f : 0.5f);
+                corners[i] = transform.position + transform.rotation * (box.center + Vector3.Scale(half, box.size));
+            }
+            return corners;
+        }
+
+        /// <summary>Impulses at the corners that would pass under the surface in this step: they take
+        /// away the motion into the ground beyond what closes the gap, and, up to friction times
+        /// that, the motion along it.</summary>
+        void Touch(BoxCollider box, Terrain ground, float dt)
+        {
+            Vector3[] corners = Corners(box);
+            float[] pushed = new float[8];
+            Vector3[] rubbed = new Vector3[8];
+            for (int pass = 0; pass < 8; pass++)
+            {
+                for (int i = 0; i < 8; i++)
+                {
+                    float h;
+                    Vector3 r = corners[i] - worldCenterOfMass;
+                    Vector3 v = GetPointVelocity(corners[i]);
+                    if (!ground.TryHeight(corners[i].x, corners[i].z, out h) || (pushed[i] == 0f && corners[i].y + v.y * dt > h))
+                    {
+                        continue;
+                    }
+                    Vector3 n = ground.Normal(corners[i]);
+                    float gap = Mathf.Max(corners[i].y - h, 0f) * n.y;
+                    float total = Mathf.Max(pushed[i] + (-gap / dt - Vector3.Dot(v, n)) / InverseMass(r, n), 0f);
+                    Push(r, n * (total - pushed[i]));
+                    pushed[i] = total;
+
+                    v = GetPointVelocity(corners[i]);
+                    Vector3 along = v - n * Vector3.Dot(v, n);
+                    if (along.sqrMagnitude > 1e-8f)
+                    {
+                        Vector3 rub = rubbed[i] - along / InverseMass(r, along.normalized);
+                        if (rub.magnitude > friction * pushed[i])
+                        {
+                            rub = rub.normalized * friction * pushed[i];
+                        }
+                        Push(r, rub - rubbed[i]);
+                        rubbed[i] = rub;
+                    }
+                }
+            }
+        }
+
+        /// <summary>The inverse of the mass that an impulse along d at r meets.</summary>
+        float InverseMass(Vector3 r, Vector3 d)
+        {
+            return 1f / mass + Vector3.Dot(d, Vector3.Cross(WorldInertia(Vector3.Cross(r, d), true), r));
+        }
+
+        void Push(Vector3 r, Vector3 impulse)
+        {
+            velocity += impulse / mass;
+            angularVelocity += WorldInertia(Vector3.Cross(r, impulse), true);
+        }
+
+        /// <summary>Moves the body out along the surface's normal where a corner is under it.</summary>
+        void HoldOut(BoxCollider box, Terrain ground)
+        {
+            for (int i = 0; i < 8; i++)
+            {
+                float h;
+                Vector3 corner = Corners(box)[i];
+                if (ground.TryHeight(corner.x, corner.z, out h) && corner.y < h)
+                {
+                    Vector3 n = ground.Normal(corner);
+                    transform.position += n * ((h - corner.y) * n.y);
+                }
+            }
+        }
+    }
+
+    /// <summary>The box that stands for a body's shape against the terrain, in the body's axes.</summary>
+    public class BoxCollider : Component
+    {
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
     }
 
     public struct RaycastHit
