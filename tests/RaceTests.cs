@@ -217,7 +217,7 @@ public class RaceTests
         g.Run("hold Up 200", "hold Down 60", "frames 100");
         CarController car = Game.Car;
         Vector3 point = new Vector3(car.all_positions[car.lastCrossed - 2, 0], 0f, car.all_positions[car.lastCrossed - 2, 1]) + Forward(150f) * right;
-        car.transform.position = new Vector3(point.x, Terrain.activeTerrain.SampleHeight(point) + 10.8f + height, point.z);
+        car.transform.position = new Vector3(point.x, Terrain.activeTerrain.SampleHeight(point) + Terrain.activeTerrain.transform.position.y + height, point.z);
         car.transform.rotation = Quaternion.Euler(0, 60, roll);
         car.rigidbody.velocity = car.rigidbody.angularVelocity = Vector3.zero;
         return car;
