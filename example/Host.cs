@@ -45,7 +45,7 @@ public class Host
                 break;
             case "focus": GUI.FocusControl(rest); Frames(1); break;
             case "type": GUI.Type(rest); Frames(1); break;
-            case "key": GUI.SendKey(Input.ToKeyCode(rest)); Frames(1); break;
+            case "key": GUI.SendKey(Input.ToKeyCode(rest)); Frames(2); break;
             case "collide": Collide(new Vector3(Number(w[1]), Number(w[2]), Number(w[3]))); break;
             case "trigger": PlayerLoop.SendMessage(Scene.trigger, w[1] == "enter" ? "OnTriggerEnter" : "OnTriggerExit", null); break;
             case "quality": QualitySettings.currentLevel = (QualityLevel)Enum.Parse(typeof(QualityLevel), w[1], true); Frames(1); break;

@@ -7,7 +7,7 @@ public class AerodynamicResistance : MonoBehaviour
 	
 
 	public Vector3 coefficients = new Vector3(3, 4, 0.5f);
-	void Update ()
+	void FixedUpdate ()
 	{
 		Vector3 localVelocity = transform.InverseTransformDirection( rigidbody.velocity );
 		Vector3 absVelocity = new Vector3(Mathf.Abs(localVelocity.x), Mathf.Abs(localVelocity.y), Mathf.Abs(localVelocity.z) );

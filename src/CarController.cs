@@ -281,6 +281,7 @@ public class CarController : MonoBehaviour
 		      // minus one for the terminator written below.
 		      marshrut[counter3++] =  Convert.ToSingle ( file3.ReadLine ());
 	      		}
+	 		file3.Close();
 	      	}
 	        
         // A zero terminator; FixedUpdate treats a zero x value in the route as its end.
@@ -300,6 +301,7 @@ public class CarController : MonoBehaviour
 		      	// 1000 points.
 		      	traec[counter++] = Convert.ToSingle ( file.ReadLine ());
 		      }
+		      file.Close();
 			}
 
 
@@ -322,6 +324,7 @@ public class CarController : MonoBehaviour
 	        {
 	 		        	rocksTrees[j++] = Convert.ToSingle ( file2.ReadLine ());
 		      	}
+	 		file2.Close();
 		 	}
 	      
 	      /// длина трассы в точках
@@ -1129,7 +1132,7 @@ public class CarController : MonoBehaviour
 	}
 	  
 	  ////////////////////// АНАЛИЗ - назойливые кадры
-	if(rigidbody.velocity.x < 0.5f && rigidbody.velocity.z < 0.5f)
+	if(Mathf.Abs(rigidbody.velocity.x) < 0.5f && Mathf.Abs(rigidbody.velocity.z) < 0.5f)
 	 { if (transform.rotation.eulerAngles.z > 90f && transform.rotation.eulerAngles.z < 270f)
 	 {
 	 // Upside down and slow: the stall counter rises every frame.
@@ -1271,8 +1274,8 @@ public class CarController : MonoBehaviour
    	Single delta1 = all_positions[lastCrossed - 1,0] - all_positions[lastCrossed - 2,0];
    	Single delta2 = all_positions[lastCrossed - 1,1] - all_positions[lastCrossed - 2,1];
    	if (all_positions[lastCrossed - 1,1] > 0 && all_positions[lastCrossed - 2,1] > 0){
-   	// Atan(Tan(v)) folds v into -90 to 90 degrees; v is the raw component ratio, taken in radians.
-   	Single sh_ = (Single)57.2957 * Mathf.Atan(Mathf.Tan(delta1 / delta2)) - 90f;
+   	// The segment's heading from the component ratio, in -90 to 90 degrees.
+   	Single sh_ = (Single)57.2957 * Mathf.Atan(delta1 / delta2) - 90f;
    	
 	   if (sh_ < 0){
 	   		sh_ = 360 + sh_;
@@ -1791,14 +1794,14 @@ public class CarController : MonoBehaviour
 	        	brake -= Time.deltaTime / throttleReleaseTimeTraction;
 	        }
 	        
-	        // Below 70 condition the pedal output shrinks with damage; at 40 it drops to 60% of
+	        // Below 70 condition the pedal output shrinks with damage; at 40 it drops to 40% of
 	        // its value.
 	        if (mmn.CarCondition < 70){
 	        	if (brake == 0){
-	        		throttle = throttle * (100f - (Single)mmn.CarCondition)/100f;
+	        		throttle = throttle * (Single)mmn.CarCondition/100f;
 	        	}
 	        	if (throttle == 0){
-	        		brake = brake * (100f - (Single)mmn.CarCondition)/100f;
+	        		brake = brake * (Single)mmn.CarCondition/100f;
 	        	}
 	        }
 	

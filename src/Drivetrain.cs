@@ -132,14 +132,14 @@ public class Drivetrain : MonoBehaviour
             mainMenu_ = mmn.mainMenu; Schetchik++;      }
        if (mmn.mainMenu == false && mmn.CarCondition != carCondition_)
        {
-		// Each lost condition point cuts 0.5% (condition 80 scales by 0.9). The cut applies to the
-		// current values on every change, so changes compound until a reload.
-		minRPM = minRPM - (((float)minRPM)*0.005f*(100f-mmn.CarCondition));
-		maxTorque = maxTorque - (( (float) maxTorque )*0.005f*(100f-mmn.CarCondition));
-		maxRPM = maxRPM - ((( float )maxRPM )*0.005f*(100f-mmn.CarCondition));
-		torqueRPM = torqueRPM - ((( (float) torqueRPM )*0.005f)*(100f-mmn.CarCondition));
-		maxPower = maxPower - ((( (float) maxPower )*0.005f)*(100f-mmn.CarCondition));
-		powerRPM = powerRPM - ((( (float) powerRPM )*0.005f)*(100f-mmn.CarCondition));
+		// Each lost condition point cuts 0.5% of the base figures (condition 80 scales by 0.9). The
+		// values already carry the cut for carCondition_, so only the change from it is applied.
+		minRPM = minRPM * (1f - 0.005f*(100f-mmn.CarCondition)) / (1f - 0.005f*(100f-carCondition_));
+		maxTorque = maxTorque * (1f - 0.005f*(100f-mmn.CarCondition)) / (1f - 0.005f*(100f-carCondition_));
+		maxRPM = maxRPM * (1f - 0.005f*(100f-mmn.CarCondition)) / (1f - 0.005f*(100f-carCondition_));
+		torqueRPM = torqueRPM * (1f - 0.005f*(100f-mmn.CarCondition)) / (1f - 0.005f*(100f-carCondition_));
+		maxPower = maxPower * (1f - 0.005f*(100f-mmn.CarCondition)) / (1f - 0.005f*(100f-carCondition_));
+		powerRPM = powerRPM * (1f - 0.005f*(100f-mmn.CarCondition)) / (1f - 0.005f*(100f-carCondition_));
 		carCondition_ = mmn.CarCondition;
 		       }
 		float gearRatio = gearRatios[gear] * finalDriveRatio;

@@ -70,8 +70,10 @@ public class mManager : MonoBehaviour {
   		  if (theReader != null) {
    			int m_trasa=0;
     		// The arrays hold 100 entries, so a file with more than 300 lines overflows the index.
-    		// A shorter file leaves the earlier values from the last track read in the unused
-    		// slots.
+    		// They are cleared first, so a shorter file leaves the unused slots empty.
+    		System.Array.Clear(rNames, 0, rNames.Length);
+    		System.Array.Clear(rTimes, 0, rTimes.Length);
+    		System.Array.Clear(rPoints, 0, rPoints.Length);
     		while (!theReader.EndOfStream) {     			
      			// The file holds records of three lines each (name, time, points). m_trasa counts
      			// lines read, so m_trasa/3 is the record index. Line 5, for example, gives 5/3 =
@@ -422,12 +424,11 @@ public class mManager : MonoBehaviour {
 					IntText.normal.textColor = Color.blue;
 					GUI.SetNextControlName ("chatField");
 		            NameToEdit = GUI.TextField(new Rect(10,0,200* kf_comp,20* kf_comp), NameToEdit, 30, IntText);
-		            // Pressing Return removes the last character of the name, then moves focus to
-		            // the HELP button so the text field stops taking keys. If the name is empty,
-		            // Substring gets a length of -1 and throws.
-		            if (Event.current.isKey && Event.current.keyCode == KeyCode.Return)
+		            // Pressing Return removes the last character of the name, if any, then moves
+		            // focus to the HELP button so the text field stops taking keys.
+		            if (Event.current.type == EventType.KeyDown && Event.current.keyCode == KeyCode.Return)
        			    {	
-       			    		NameToEdit = NameToEdit.Substring(0, NameToEdit.Length-1); 
+       			    		if (NameToEdit.Length > 0) NameToEdit = NameToEdit.Substring(0, NameToEdit.Length-1); 
                            	GUI.FocusControl("HLP_");
                     }
    			        // The placeholder name is cleared the first time the field has focus. The
@@ -470,7 +471,7 @@ public class mManager : MonoBehaviour {
 					              	      		colorElement = i; 
 					              	     	rsl_table();
 					 }
-					    else if (GUI.Button(new Rect(ix, this.curPage == 1 ? iy_-15* kf_comp : iy_-15* kf_comp, 32 *rD_, 32 * rD_),""+(i+1), IntText))  {
+					    else if ((kf_comp <= 0.6f) && GUI.Button(new Rect(ix, this.curPage == 1 ? iy_-15* kf_comp : iy_-15* kf_comp, 32 *rD_, 32 * rD_),""+(i+1), IntText))  {
 					              	      		isPrizeVisible = false;
 					              	      		colorElement = i; 
 					              	     	rsl_table();

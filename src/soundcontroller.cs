@@ -63,6 +63,7 @@ public class SoundController : MonoBehaviour
 		    crashHighSpeedSoundSource.volume = 0;
 			// Absorbs damage taken while paused so that no crash sound plays afterwards.
 			carCondition_ = drivetrain.carCondition_;
+			CrashTime = 0;
 			return;
 		}
 		// Pitch runs from 0.3 at zero rpm to 2.1 at maxRPM.
@@ -100,6 +101,7 @@ public class SoundController : MonoBehaviour
 					 }
 					 else 
 					 {crashHighSpeedSoundSource.volume = 0.30f+(carCondition_ - drivetrain.carCondition_)*0.040f;
+					  crashLowSpeedSoundSource.volume = 0;
 					 }
 				}
 				else

@@ -29,7 +29,7 @@ public class Wing : MonoBehaviour
         mmn = GameObject.Find("ControlCenter").GetComponent<mManager>();
 	}
 	
-	void Update ()
+	void FixedUpdate ()
 	{
 		if(body != null)
 		{

@@ -66,6 +66,20 @@ public class DrivetrainTests
     }
 
     [Fact]
+    public void ConditionLostPointByPointCutsTheEngineAsMuchAsOneDrop()
+    {
+        mManager menu = GameObject.Find("ControlCenter").GetComponent<mManager>();
+        menu.mainMenu = false;
+        for (int condition = 99; condition >= 80; condition--)
+        {
+            menu.CarCondition = condition;
+            Run(2000f, 1f, 1);
+        }
+        Assert.Equal(317000f * 0.9f, drivetrain.maxPower, 0);
+        Assert.Equal(664f * 0.9f, drivetrain.maxTorque, 1);
+    }
+
+    [Fact]
     public void TheAutomaticBoxShiftsWithRpmAndTogglesReverseAtIdle()
     {
         drivetrain.gear = 3;

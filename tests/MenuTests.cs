@@ -33,6 +33,11 @@ public class MenuTests
             Assert.Equal(4, Game.Menu.colorElement);
             Assert.Contains("Box (535, 172, 18, 18) 5", g.Screen);
             Assert.Contains("Five10", g.Screen);
+            // A table of one record leaves the other nine rows empty.
+            File.WriteAllText("results6.tr", "Six\n30.5\n200\n");
+            g.Run("click 6", "frames 1");
+            Assert.Contains("Box (40, 208, 140, 20) Six", g.Screen);
+            Assert.DoesNotContain("Five", g.Screen);
         }
     }
 
@@ -77,10 +82,18 @@ public class MenuTests
         {
             g.Run("focus chatField");
             Assert.Equal("", Game.Menu.NameToEdit);
-            g.Run("type Bob");
+            // Return leaves the field; on an empty name it takes nothing off.
+            g.Run("key Return");
+            Assert.Equal("", Game.Menu.NameToEdit);
+            Assert.Equal("HLP_", GUI.GetNameOfFocusedControl());
+            Assert.Empty(PlayerLoop.errors);
+            g.Run("focus chatField", "type Bob");
             Assert.Equal("Bob", Game.Menu.NameToEdit);
             g.Run("focus HLP_", "focus chatField");
             Assert.Equal("Bob", Game.Menu.NameToEdit);
+            // On a name it takes off one character.
+            g.Run("key Return");
+            Assert.Equal("Bo", Game.Menu.NameToEdit);
         }
     }
 

@@ -153,6 +153,60 @@ public class RaceTests
         }
     }
 
+    /// <summary>The Volkswagen's speed and mean wheel compression after driving 6 s on track 3 and
+    /// coasting 2 s, the coasting run at frameTime a frame.</summary>
+    static float[] Coasted(float frameTime)
+    {
+        using (Game g = new Game())
+        {
+            g.Run("click Bicon3");
+            g.Start(3, "UFO4");
+            g.Run("hold Up 300");
+            PlayerLoop.frameTime = frameTime;
+            try
+            {
+                g.Run("frames " + Mathf.RoundToInt(2f / frameTime));
+            }
+            finally
+            {
+                PlayerLoop.frameTime = 0.02f;
+            }
+            return new[] { Host.ActiveCar.rigidbody.velocity.magnitude, Game.Car.wheels.Average(w => w.compression) };
+        }
+    }
+
+    [Fact]
+    public void DragAndDownforceActAlikeAtAnyFrameRate()
+    {
+        float[] steps = Coasted(0.02f);
+        foreach (float frameTime in new[] { 0.01f, 0.04f })
+        {
+            float[] coasted = Coasted(frameTime);
+            Assert.Equal(steps[0], coasted[0], 0.3f);
+            Assert.Equal(steps[1], coasted[1], 0.03f);
+        }
+    }
+
+    /// <summary>The Volkswagen's speed after braking 20 frames at that condition, from about 3 m/s.</summary>
+    static float BrakedSpeed(float condition)
+    {
+        using (Game g = new Game())
+        {
+            g.Run("click Bicon3");
+            g.Start(3, "UFO4");
+            g.Run("hold Up 60");
+            Game.Menu.CarCondition = condition;
+            g.Run("hold Down 20");
+            return Host.ActiveCar.rigidbody.velocity.magnitude;
+        }
+    }
+
+    [Fact]
+    public void BelowSeventyTheWorseTheConditionTheWeakerTheBrakes()
+    {
+        Assert.True(BrakedSpeed(65f) < BrakedSpeed(40f) - 0.03f);
+    }
+
     [Fact]
     public void TheDemoLimitEndsARaceAfterOneHundredSeconds()
     {

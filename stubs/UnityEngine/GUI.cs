@@ -18,8 +18,11 @@ namespace UnityEngine
         public GUIStyleState normal = new GUIStyleState();
     }
 
+    public enum EventType { Repaint, KeyDown, KeyUp }
+
     public class Event
     {
+        public EventType type;
         public bool isKey;
         public KeyCode keyCode;
 
@@ -49,6 +52,7 @@ namespace UnityEngine
         static string nextName, focused, clickText, typed;
         static int clickIndex = -1;
         static KeyCode? key;
+        static bool keyDown;
 
         /// <summary>The first button of the next frame whose text or texture name is text returns true.</summary>
         public static void ClickText(string text) { clickText = text; }
@@ -64,8 +68,8 @@ namespace UnityEngine
         /// <summary>Text that the focused text field takes in the next frame.</summary>
         public static void Type(string text) { typed = (typed ?? "") + text; }
 
-        /// <summary>A key event that the next frame's GUI sees.</summary>
-        public static void SendKey(KeyCode code) { key = code; }
+        /// <summary>A key pressed: the next frame's GUI sees it go down, the one after that come up.</summary>
+        public static void SendKey(KeyCode code) { key = code; keyDown = true; }
 
         public static void FocusControl(string name) { focused = name; }
         public static string GetNameOfFocusedControl() { return focused ?? ""; }
@@ -134,8 +138,9 @@ namespace UnityEngine
         {
             drawing = new List<GUIControl>();
             groups.Clear();
-            Event.current = key.HasValue ? new Event { isKey = true, keyCode = key.Value } : new Event();
-            key = null;
+            Event.current = key.HasValue ? new Event { type = keyDown ? EventType.KeyDown : EventType.KeyUp, isKey = true, keyCode = key.Value } : new Event();
+            if (!keyDown) key = null;
+            keyDown = false;
         }
 
         /// <summary>A click or typing that no control took this frame is dropped.</summary>
@@ -156,6 +161,7 @@ namespace UnityEngine
             nextName = focused = clickText = typed = null;
             clickIndex = -1;
             key = null;
+            keyDown = false;
             color = Color.white;
             Event.current = new Event();
         }
