@@ -134,12 +134,13 @@ public class Drivetrain : MonoBehaviour
        {
 		// Each lost condition point cuts 0.5% of the base figures (condition 80 scales by 0.9). The
 		// values already carry the cut for carCondition_, so only the change from it is applied.
-		minRPM = minRPM * (1f - 0.005f*(100f-mmn.CarCondition)) / (1f - 0.005f*(100f-carCondition_));
-		maxTorque = maxTorque * (1f - 0.005f*(100f-mmn.CarCondition)) / (1f - 0.005f*(100f-carCondition_));
-		maxRPM = maxRPM * (1f - 0.005f*(100f-mmn.CarCondition)) / (1f - 0.005f*(100f-carCondition_));
-		torqueRPM = torqueRPM * (1f - 0.005f*(100f-mmn.CarCondition)) / (1f - 0.005f*(100f-carCondition_));
-		maxPower = maxPower * (1f - 0.005f*(100f-mmn.CarCondition)) / (1f - 0.005f*(100f-carCondition_));
-		powerRPM = powerRPM * (1f - 0.005f*(100f-mmn.CarCondition)) / (1f - 0.005f*(100f-carCondition_));
+		float damageScale = (1f - 0.005f*(100f-mmn.CarCondition)) / (1f - 0.005f*(100f-carCondition_));
+		minRPM = minRPM * damageScale;
+		maxTorque = maxTorque * damageScale;
+		maxRPM = maxRPM * damageScale;
+		torqueRPM = torqueRPM * damageScale;
+		maxPower = maxPower * damageScale;
+		powerRPM = powerRPM * damageScale;
 		carCondition_ = mmn.CarCondition;
 		       }
 		float gearRatio = gearRatios[gear] * finalDriveRatio;
