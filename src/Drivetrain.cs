@@ -145,40 +145,40 @@ public class Drivetrain : MonoBehaviour
 		       }
 		float gearRatio = gearRatios[gear] * finalDriveRatio;
 		float drivetrainInertia = engineInertia * Sqr(gearRatio);
-		float wheelInertia = engineBaseFriction + rpm * engineRPMFriction;
+		float frictionTorque = engineBaseFriction + rpm * engineRPMFriction;
 		// Adding the friction magnitude means full throttle cancels the friction. Zero throttle
 		// leaves only the friction.
-		float angularTorque = (CalcEngineTorque() + Mathf.Abs(wheelInertia)) * throttle;
+		float engineTorque = (CalcEngineTorque() + Mathf.Abs(frictionTorque)) * throttle;
 		slipRatio = 0;
 		if (gearRatio == 0)
 		{
 			// With a zero ratio the engine spins freely, and its reaction torque acts on the body.
-			float engineAngularAccel = (angularTorque - wheelInertia) / engineInertia;
+			float engineAngularAccel = (engineTorque - frictionTorque) / engineInertia;
 			engineAngularVelo += engineAngularAccel * Time.deltaTime;
-			rigidbody.AddTorque(-(engineOrientation * angularTorque));
+			rigidbody.AddTorque(-(engineOrientation * engineTorque));
 		}
 		else
 		{
 			// Each powered wheel's share. With no wheels both loops are skipped and engine speed
 			// becomes zero.
-			float forwardVelo = 1f / poweredWheels.Length;
-			float revVelo = 0;
+			float wheelShare = 1f / poweredWheels.Length;
+			float meanWheelVelo = 0;
 			foreach (Wheel wheel in poweredWheels)
 			{
-				revVelo +=  wheel.angularVelocity * forwardVelo;
+				meanWheelVelo +=  wheel.angularVelocity * wheelShare;
 			}
 			
 			foreach (Wheel wheel in poweredWheels)
 			{
 				// The lock coefficient pulls each wheel toward the mean wheel speed.
-				float shaftTorque = (revVelo - wheel.angularVelocity) * differentialLockCoefficient;
-				wheel.drivetrainInertia = drivetrainInertia * forwardVelo;
-				wheel.driveFrictionTorque = wheelInertia * Mathf.Abs(gearRatio) * forwardVelo;
-				wheel.driveTorque = (angularTorque * gearRatio) * forwardVelo + shaftTorque;
-				slipRatio += wheel.slipRatio * forwardVelo;
+				float lockTorque = (meanWheelVelo - wheel.angularVelocity) * differentialLockCoefficient;
+				wheel.drivetrainInertia = drivetrainInertia * wheelShare;
+				wheel.driveFrictionTorque = frictionTorque * Mathf.Abs(gearRatio) * wheelShare;
+				wheel.driveTorque = (engineTorque * gearRatio) * wheelShare + lockTorque;
+				slipRatio += wheel.slipRatio * wheelShare;
 			}
 			
-			engineAngularVelo = revVelo * gearRatio;
+			engineAngularVelo = meanWheelVelo * gearRatio;
 		}
 		// Reverse (negative) ratios flip the slip sign so it stays relative to drive direction.
 		slipRatio *= Mathf.Sign(gearRatio);
