@@ -12,7 +12,7 @@ public class GDamage : MonoBehaviour {
 
 
 	private MeshRenderer[] meshrenderers;
-	private Transform AudiDetails;
+	private Transform McLarenDetails;
 
 
 	public float Stricked_, Angular_;
@@ -72,9 +72,9 @@ public class GDamage : MonoBehaviour {
 
 		if (scanned == 0) {
 			
-			AudiDetails = transform.FindChild ("mcLaren");
+			McLarenDetails = transform.FindChild ("mcLaren");
 			
-			meshrenderers = AudiDetails.GetComponentsInChildren<MeshRenderer> ();
+			meshrenderers = McLarenDetails.GetComponentsInChildren<MeshRenderer> ();
 			
 			for (int i = 0; i < meshrenderers.Length; i++) {
 				
