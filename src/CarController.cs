@@ -182,29 +182,29 @@ public class CarController : MonoBehaviour
 				// 8-value records, and a record whose first value is below 1 ends the list.
 				if (craterSizeInMeters == 20f)
 				{
-					Int32 rt2 = 0;
+					Int32 record = 0;
 				while(true){
 
-					if (rocksTrees[rt2 * 8] < 1){
+					if (rocksTrees[record * 8] < 1){
 						break;
 					}
 					for (Int32 i = 0; i < 200; i++){
 						// Both tests compare the same field, so a record only matches when ii
 						// equals the loop counter i, which limits matches to points below 200.
-						if((int)rocksTrees[rt2 * 8] == ii && (int)rocksTrees[rt2 * 8] == i){
+						if((int)rocksTrees[record * 8] == ii && (int)rocksTrees[record * 8] == i){
 							// While a saved race is being restored, the matching record range is
 							// stored so that Update can place those obstacles again after the
 							// reload.
 							if (mmn.GameStatus == 7){
 								if (RangeStart == 0){
-									RangeStart = rt2;
+									RangeStart = record;
 									}
-								RangeFinish = rt2;						
+								RangeFinish = record;						
 							}
-							Barriers[(int)rocksTrees[rt2 * 8 + 1]].transform.position = new Vector3(rocksTrees[rt2 * 8 + 2]  , rocksTrees[rt2 * 8 + 3] , rocksTrees[rt2 * 8 + 4]) ;
+							Barriers[(int)rocksTrees[record * 8 + 1]].transform.position = new Vector3(rocksTrees[record * 8 + 2]  , rocksTrees[record * 8 + 3] , rocksTrees[record * 8 + 4]) ;
 						}
 					}
-					rt2++;
+					record++;
 				}
 				}
 				
@@ -431,25 +431,25 @@ public class CarController : MonoBehaviour
 		Int32 redundancy = 0;
 		
 		while(true){
-			Int32 iii = (Int32)(x_centr + R_centr * Mathf.Cos(Angle0 + shag_*counter_point_));
-			Int32 jjj = (Int32)(y_centr + R_centr * Mathf.Sin(Angle0 + shag_*counter_point_));
+			Int32 carveX = (Int32)(x_centr + R_centr * Mathf.Cos(Angle0 + shag_*counter_point_));
+			Int32 carveZ = (Int32)(y_centr + R_centr * Mathf.Sin(Angle0 + shag_*counter_point_));
 			
 					if (vid_ == 0){
 						// Keeps a new carve point only if it lies more than sqrt(20), about 4.5
 						// units, from the last kept point. Skipped points are counted so that the
 						// sector count stays accurate.
-						if (current_point < 2 || (all_positions[current_point - 1,0] - iii) * (all_positions[current_point - 1,0] - iii) + (all_positions[current_point - 1,1] - jjj) * (all_positions[current_point - 1,1] - jjj) > 20 ){
+						if (current_point < 2 || (all_positions[current_point - 1,0] - carveX) * (all_positions[current_point - 1,0] - carveX) + (all_positions[current_point - 1,1] - carveZ) * (all_positions[current_point - 1,1] - carveZ) > 20 ){
 						
 						for (Int32 wf = 0; wf < size; wf++){
                     	for (Int32 sf = 0; sf < size; sf++){
 						
-						Single xxxx = x_centr - (iii + wf - size/2);
-						Single yyyy = y_centr - (jjj + sf - size/2);
-						Single Relyefs = (Single)Mathf.Sqrt(xxxx * xxxx + yyyy * yyyy);
+						Single sampleDx = x_centr - (carveX + wf - size/2);
+						Single sampleDy = y_centr - (carveZ + sf - size/2);
+						Single sampleRadius = (Single)Mathf.Sqrt(sampleDx * sampleDx + sampleDy * sampleDy);
 						// The profile rises with the cube of the distance from the arc centreline,
 						// so the track bed stays flat and the sides climb steeply. At a 9 unit
 						// offset the height is 0.008 * 12 = 0.096.
-						all_heights[current_point,wf,sf] = 0.008f * (Mathf.Abs(Relyefs - R_centr)/9f) * (Mathf.Abs(Relyefs - R_centr)/9f) * (Mathf.Abs(Relyefs - R_centr)/9f) * 12f;
+						all_heights[current_point,wf,sf] = 0.008f * (Mathf.Abs(sampleRadius - R_centr)/9f) * (Mathf.Abs(sampleRadius - R_centr)/9f) * (Mathf.Abs(sampleRadius - R_centr)/9f) * 12f;
 						// Values below 0.005 are flattened further, which widens the flat bed.
 						if (all_heights[current_point,wf,sf] < 0.005f){
 							all_heights[current_point,wf,sf] = all_heights[current_point,wf,sf] / 1.2f;
@@ -457,8 +457,8 @@ public class CarController : MonoBehaviour
 						}
                    		}
 						
-						all_positions[current_point,0] = iii;
-						all_positions[current_point,1] = jjj;
+						all_positions[current_point,0] = carveX;
+						all_positions[current_point,1] = carveZ;
 						current_point = current_point + 1;
 						}
 						else {
@@ -473,22 +473,22 @@ public class CarController : MonoBehaviour
 					if (vid_ == 1){
 					// position_ starts at 1900, so the first two entries of this block are always
 					// kept.
-					if (position_ < 1902 || (all_positions[position_ - 1,0] - iii) * (all_positions[position_ - 1,0] - iii) + (all_positions[position_ - 1,1] - jjj) * (all_positions[position_ - 1,1] - jjj) > 20 ){
+					if (position_ < 1902 || (all_positions[position_ - 1,0] - carveX) * (all_positions[position_ - 1,0] - carveX) + (all_positions[position_ - 1,1] - carveZ) * (all_positions[position_ - 1,1] - carveZ) > 20 ){
 					for (Int32 wf = 0; wf < size; wf++){
                     for (Int32 sf = 0; sf < size; sf++){
 						
-						Single xxxx = x_centr - (iii + wf - size/2);
-						Single yyyy = y_centr - (jjj + sf - size/2);
-						Single Relyefs = (Single)Mathf.Sqrt(xxxx * xxxx + yyyy * yyyy);
-						all_heights[position_,wf,sf] = 0.008f * (Mathf.Abs(Relyefs - R_centr)/9f) * (Mathf.Abs(Relyefs - R_centr)/9f) * (Mathf.Abs(Relyefs - R_centr)/9f) * 12f;
+						Single sampleDx = x_centr - (carveX + wf - size/2);
+						Single sampleDy = y_centr - (carveZ + sf - size/2);
+						Single sampleRadius = (Single)Mathf.Sqrt(sampleDx * sampleDx + sampleDy * sampleDy);
+						all_heights[position_,wf,sf] = 0.008f * (Mathf.Abs(sampleRadius - R_centr)/9f) * (Mathf.Abs(sampleRadius - R_centr)/9f) * (Mathf.Abs(sampleRadius - R_centr)/9f) * 12f;
 						if (all_heights[position_,wf,sf] < 0.005f){
 							all_heights[position_,wf,sf] = all_heights[position_,wf,sf] / 1.2f;
 						}
 				   		}
                     	}
 						
-						all_positions[position_,0] = iii;
-						all_positions[position_,1] = jjj;
+						all_positions[position_,0] = carveX;
+						all_positions[position_,1] = carveZ;
 						position_ = position_ + 1;
 						}
 						else {
@@ -703,11 +703,11 @@ public class CarController : MonoBehaviour
 
 		// The loop moves only the chosen rival on each pass, so after the last pass it sits at x =
 		// (count - 1) * 10, y doubled plus 3, z = 5.
-		for (Int32 flm = 0; flm < T_G.Length; flm++){
+		for (Int32 rival = 0; rival < T_G.Length; rival++){
 		
 			// Translate works in the object's local space by default, so these deltas only land on
 			// the target coordinates when the rival is not rotated.
-			Single xUFO = (Single)flm * 10 - T_G[mmn.choosenUFO - 1].transform.position.x;
+			Single xUFO = (Single)rival * 10 - T_G[mmn.choosenUFO - 1].transform.position.x;
 			Single yUFO = (Single)T_G[mmn.choosenUFO - 1].transform.position.y + 3f;
 			Single zUFO = (Single)5 - T_G[mmn.choosenUFO - 1].transform.position.z;
 				
@@ -716,9 +716,9 @@ public class CarController : MonoBehaviour
 			
 			// Colours the chosen rival's body. The switch values are zero-based, so rival n uses
 			// case n - 1.
-			if (mmn.choosenUFO == flm + 1)
+			if (mmn.choosenUFO == rival + 1)
 			{
-			switch (flm){
+			switch (rival){
 			case 2: 
 			UFObody = GameObject.Find("Mesh254");
 			UFObody.renderer.material.color = new Color(0.51f, 0.87f, 0.74f, 1f);
@@ -894,17 +894,17 @@ public class CarController : MonoBehaviour
 			// Restoring a saved race replays the carving for every track point passed so far, so
 			// the terrain matches the saved progress.
 			if (mmn.GameStatus == 7){
-			Int32 youriv = 0;
+			Int32 carvedUpTo = 0;
 				if (lastCrossed > lastWritten){
-					youriv = lastCrossed;
+					carvedUpTo = lastCrossed;
 				}
 				else
 				{
-					youriv = lastWritten;
+					carvedUpTo = lastWritten;
 				}
 			
 			Single xs , ys, ws;
-			for (Int32 j = 5; j < youriv; j++)
+			for (Int32 j = 5; j < carvedUpTo; j++)
 			{
 					xs = (Single)all_positions[j + 2,0];
 					ys = (Single)17;
@@ -1032,7 +1032,7 @@ public class CarController : MonoBehaviour
 			(lastSpeps[0].z - lastSpeps[1].z) * (lastSpeps[0].z - lastSpeps[1].z));		
 		}
 			
-	  Int32 _flag = -1;
+	  Int32 closestPoint = -1;
 	  Single _min = 1000000; 
 	  
 	  // Marks the start of a jump: once the car is more than 19.5 high, prStatus is set to 1
@@ -1320,23 +1320,23 @@ public class CarController : MonoBehaviour
 		if (mmn.NameToEdit != "Player Name" && psevdoHandbrake == 1){
 		String path = "results" + (mmn.colorElement + 1).ToString() + ".tr";
 		System.IO.StreamWriter file = new System.IO.StreamWriter (path);
-		Int32 counthh = 0;
-			// counthh is where the new time goes among the 10 sorted entries; if it is slower than
+		Int32 rank = 0;
+			// rank is where the new time goes among the 10 sorted entries; if it is slower than
 			// all of them it equals 10 and nothing is inserted.
-			for (counthh = 0; counthh < 10; counthh++){
-				if (mmn.rTimes[counthh] > Time.time - TimeAnchor + ReturnTime){
+			for (rank = 0; rank < 10; rank++){
+				if (mmn.rTimes[rank] > Time.time - TimeAnchor + ReturnTime){
 				break;
 				}
 			}
 		// Writes 10 entries of three lines each (name, time, points): earlier entries, then the
 		// new one, then the rest moved down by one, so the slowest entry drops off.
 		for (Int32 count = 0; count < 10; count++){
-				if (count < counthh){
+				if (count < rank){
 					file.WriteLine (mmn.rNames[count]);
 					file.WriteLine (mmn.rTimes[count].ToString ());
 					file.WriteLine (mmn.rPoints[count].ToString ());					
 				}
-				if (count == counthh){
+				if (count == rank){
 					file.WriteLine (mmn.NameToEdit);
 					file.WriteLine ((Time.time - TimeAnchor + ReturnTime).ToString ());
 					Int32 minus_ = 0;
@@ -1354,7 +1354,7 @@ public class CarController : MonoBehaviour
 						else
 						file.WriteLine ("10");
 				}
-				if (count > counthh){
+				if (count > rank){
 					file.WriteLine (mmn.rNames[count - 1]);
 					file.WriteLine (mmn.rTimes[count - 1].ToString ());
 					file.WriteLine (mmn.rPoints[count - 1].ToString ());	
@@ -1440,25 +1440,25 @@ public class CarController : MonoBehaviour
    		lastWritten++;   		
     	lastCrossed = lastCrossed + 1;
     		timeonPoint = (Single)Time.time;
-    		Int32 spespe = mmn.colorElement * 15;
+    		Int32 zoneBase = mmn.colorElement * 15;
     		// SpecialParts holds 5 values per timed zone, three zones per track: end point, start
     		// point, target time, exit time and entry time. Beating the target by more than 8%
     		// earns a bonus, and being slower costs points.
     		for (Int32 i = 0; i < 3; i++){
-    		if (SpecialParts[spespe + i * 5 + 1] == lastWritten){
-    			SpecialParts[spespe + i * 5 + 4] = (Single)Time.time;
+    		if (SpecialParts[zoneBase + i * 5 + 1] == lastWritten){
+    			SpecialParts[zoneBase + i * 5 + 4] = (Single)Time.time;
     			SpecialPartsSign = 1;
     		}
-    		if (SpecialParts[spespe + i * 5] == lastWritten){
-    			SpecialParts[spespe + i * 5 + 3] = (Single)Time.time;
-    			if (SpecialParts[spespe + i * 5 + 3] - SpecialParts[spespe + i * 5 + 4] > SpecialParts[spespe + i * 5 + 2]){
+    		if (SpecialParts[zoneBase + i * 5] == lastWritten){
+    			SpecialParts[zoneBase + i * 5 + 3] = (Single)Time.time;
+    			if (SpecialParts[zoneBase + i * 5 + 3] - SpecialParts[zoneBase + i * 5 + 4] > SpecialParts[zoneBase + i * 5 + 2]){
     				// The penalty is twice the seconds over the target. For example, 14.1 s
     				// against 12.1 gives -4.
-    				ScoreRace -= (Int32)Mathf.RoundToInt(SpecialParts[spespe + i * 5 + 3] - SpecialParts[spespe + i * 5 + 4] - SpecialParts[spespe + i * 5 + 2]) * 2;
+    				ScoreRace -= (Int32)Mathf.RoundToInt(SpecialParts[zoneBase + i * 5 + 3] - SpecialParts[zoneBase + i * 5 + 4] - SpecialParts[zoneBase + i * 5 + 2]) * 2;
     				SpecialPartsSign = 0;
     			}
-    		if (SpecialParts[spespe + i * 5 + 3] - SpecialParts[spespe + i * 5 + 4] < SpecialParts[spespe + i * 5 + 2] * 0.92f){
-    				ScoreRace += (Int32)Mathf.RoundToInt(SpecialParts[spespe + i * 5 + 4] - SpecialParts[spespe + i * 5 + 3] + SpecialParts[spespe + i * 5 + 2]) * 2;
+    		if (SpecialParts[zoneBase + i * 5 + 3] - SpecialParts[zoneBase + i * 5 + 4] < SpecialParts[zoneBase + i * 5 + 2] * 0.92f){
+    				ScoreRace += (Int32)Mathf.RoundToInt(SpecialParts[zoneBase + i * 5 + 4] - SpecialParts[zoneBase + i * 5 + 3] + SpecialParts[zoneBase + i * 5 + 2]) * 2;
     				SpecialPartsSign = 0;
     			}
     			break;
@@ -1510,9 +1510,9 @@ public class CarController : MonoBehaviour
 	  for (Int32 i = nearest_; i < nearest_+2; i++){
 			if(_min > (transform.position.x - traec[i * 2]) * (transform.position.x - traec[i * 2]) + (transform.position.z - traec[i * 2 + 1]) * (transform.position.z - traec[i * 2 + 1])){
 				_min = (transform.position.x - traec[i * 2]) * (transform.position.x - traec[i * 2]) + (transform.position.z - traec[i * 2 + 1]) * (transform.position.z - traec[i * 2 + 1]);
-				_flag = i;  
+				closestPoint = i;  
 				// Reaching track point 5 hands tracking over to the carve point logic above.
-				if (_flag == 5){
+				if (closestPoint == 5){
 					diveInto = 1;
 				}
 			}
@@ -1520,22 +1520,22 @@ public class CarController : MonoBehaviour
 
 	  /// проверка и отмечение деформации
 	  
-	  if (nearest_ < _flag)
+	  if (nearest_ < closestPoint)
 	  {
 	    if (nearest_ < 40){
 	    
 	    Single xs , ys, ws;
 	    
-	    Int32 pupa = 0;
+	    Int32 firstCarve = 0;
 	    // The first carve index of this segment is the total of the earlier sector counts, with
 	    // one extra per sector for its end point.
 	    for (Int32 l = 0; l < nearest_; l++){
-	    	pupa += (sectors_[l] + 1);
+	    	firstCarve += (sectors_[l] + 1);
 	    }
 	    
 
 	    
-	    for (Int32 hh = pupa; hh < pupa + sectors_[nearest_] + 1; hh++){
+	    for (Int32 hh = firstCarve; hh < firstCarve + sectors_[nearest_] + 1; hh++){
 	    
 	    xs = (Single)all_positions[hh + 2,0];
 	    ys = (Single)17;
@@ -1602,11 +1602,11 @@ public class CarController : MonoBehaviour
 		Single targetSteering = 0f;
 		// set steering target:
 		
-		Int32 ssss = (Int32)UnityEngine.Random.Range (1, 10);
+		Int32 roll = (Int32)UnityEngine.Random.Range (1, 10);
 		// Above 90 condition steering always works. Lower values, with a random roll from 1 to 9,
 		// sometimes ignore the keys; at 50 condition steering works only when the roll is 5 or
 		// less.
-		float repair = mmn.CarCondition > 90 ? 1 : mmn.CarCondition / 11f + 1.1f - ssss ;
+		float repair = mmn.CarCondition > 90 ? 1 : mmn.CarCondition / 11f + 1.1f - roll ;
 		
 		if (repair > 0){
 
@@ -1642,10 +1642,10 @@ public class CarController : MonoBehaviour
 	  lastSteps[0].y = transform.position.y;
 	  lastSteps[0].z = transform.position.z;
 	  
-	  Single iii = 0;
+	  Single lastStep = 0;
 	  
 	  // Adds up the movement over the last 9 frames with a key held, using the same mixed root
-	  // measure as above; iii keeps the latest single step.
+	  // measure as above; lastStep keeps the latest single step.
 	  for (Int32 ij = 0; ij < 9; ij++){
 		if (lastSteps[ij+1].y > 0){
 			mvd_ += (Single)Mathf.Sqrt((Single)Mathf.Sqrt((lastSteps[ij].x - lastSteps[ij+1].x) * (lastSteps[ij].x - lastSteps[ij+1].x) + 
@@ -1653,11 +1653,11 @@ public class CarController : MonoBehaviour
 			(lastSteps[ij].z - lastSteps[ij+1].z) * (lastSteps[ij].z - lastSteps[ij+1].z));		
 		}
 		if (ij == 0){
-			iii = mvd_;
+			lastStep = mvd_;
 		}
 	  }
 	  
-	if (mvd_ > 0.88f && iii > 0.19f) {	
+	if (mvd_ > 0.88f && lastStep > 0.19f) {	
 	 AbnormalCondition = 0;
 	 }
 	 
