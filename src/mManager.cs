@@ -68,31 +68,31 @@ public class mManager : MonoBehaviour {
 		  string theTrasa = "results"+(colorElement+1)+".tr";
   		  StreamReader theReader = new StreamReader(theTrasa);
   		  if (theReader != null) {
-   			int m_trasa=0;
+   			int linesRead=0;
     		// The arrays hold 100 entries, so a file with more than 300 lines overflows the index.
     		// They are cleared first, so a shorter file leaves the unused slots empty.
     		System.Array.Clear(rNames, 0, rNames.Length);
     		System.Array.Clear(rTimes, 0, rTimes.Length);
     		System.Array.Clear(rPoints, 0, rPoints.Length);
     		while (!theReader.EndOfStream) {     			
-     			// The file holds records of three lines each (name, time, points). m_trasa counts
-     			// lines read, so m_trasa/3 is the record index. Line 5, for example, gives 5/3 =
+     			// The file holds records of three lines each (name, time, points). linesRead counts
+     			// lines read, so linesRead/3 is the record index. Line 5, for example, gives 5/3 =
      			// 1, so it goes into rPoints[1].
-     			if (m_trasa %3 == 0) rNames[m_trasa++/3]  = System.Convert.ToString(theReader.ReadLine());
+     			if (linesRead %3 == 0) rNames[linesRead++/3]  = System.Convert.ToString(theReader.ReadLine());
      			// The three checks run one after another in a single pass, so one loop iteration
      			// can read up to three lines. If the file ends partway through a record, ReadLine
      			// returns null and the conversion or Substring call throws.
-     			if (m_trasa %3 == 1) {
+     			if (linesRead %3 == 1) {
      				string s =theReader.ReadLine();
      				// Only the first six characters of the time are parsed. "123.456789" becomes
      				// "123.45", which drops extra decimals but also drops digits from a longer
      				// integer part.
-     				int ll = s.Length>6?6:s.Length;
-     				rTimes[m_trasa++/3]  =  System.Convert.ToSingle(s.Substring(0,ll));	     			
+     				int timeLength = s.Length>6?6:s.Length;
+     				rTimes[linesRead++/3]  =  System.Convert.ToSingle(s.Substring(0,timeLength));	     			
      			} 
      			// Points are parsed with ToInt16, so any value outside -32768..32767 throws, even
      			// though rPoints is an int array.
-     			if (m_trasa %3 == 2) rPoints[m_trasa++/3]  = System.Convert.ToInt16( theReader.ReadLine());
+     			if (linesRead %3 == 2) rPoints[linesRead++/3]  = System.Convert.ToInt16( theReader.ReadLine());
      			
     		}
     		theReader.Close();
@@ -304,7 +304,7 @@ public class mManager : MonoBehaviour {
 		         cCmr = GameObject.Find("Main Camera").GetComponent<CarCamera>();		
 			     int w_ = Screen.width;
 			     int h_ = Screen.height;
-				 int bb;
+				 int helpFontSize;
 				 
  			     kf_comp = 1.0f;
 		        LBText.fontSize = 16;
@@ -339,8 +339,8 @@ public class mManager : MonoBehaviour {
 		        }
 					
      			 //w_ - screen resolution
-		         bb = (int)(((float)(Screen.width-800+(Screen.height-500)))/200f)*2+12;
-		         IntText3.fontSize = bb;
+		         helpFontSize = (int)(((float)(Screen.width-800+(Screen.height-500)))/200f)*2+12;
+		         IntText3.fontSize = helpFontSize;
 				 // This centres the 750x500 menu and scales it by kf_comp. Every child rect below
 				 // is local to this group.
 				 GUI.BeginGroup(new Rect(w_/2-375*kf_comp,h_/2-250*kf_comp,750*kf_comp,500*kf_comp));
