@@ -369,20 +369,20 @@ public class CarController : MonoBehaviour
 		for (Int32 shf = start_position; shf < end_position; shf += 2){
 			
 			/////////// радиуc и центр coordinates
-		Single zn = (Single)(2 * (traec[(shf + 4) * 2] - traec[(shf + 6) * 2]) *
+		Single zn = (2 * (traec[(shf + 4) * 2] - traec[(shf + 6) * 2]) *
 				(traec[(shf + 6) * 2 + 1] - traec[(shf + 5) * 2 + 1]) 
 				+ 
 				2 * (traec[(shf + 5) * 2] - traec[(shf + 6) * 2]) * 
 				(traec[(shf + 4) * 2 + 1] - traec[(shf + 6) * 2 + 1]));
 		
-		Single bx1 =  (Single)Mathf.Pow(traec[(shf + 4) * 2],2) - 
-						(Single)Mathf.Pow(traec[(shf + 6) * 2],2) + 
-						(Single)Mathf.Pow(traec[(shf + 4) * 2 + 1],2) - 
-						(Single)Mathf.Pow(traec[(shf + 6) * 2 + 1],2);
-		Single bx2 = 	(Single)Mathf.Pow(traec[(shf + 6) * 2],2) - 
-						(Single)Mathf.Pow(traec[(shf + 5) * 2],2) + 
-						(Single)Mathf.Pow(traec[(shf + 6) * 2 + 1],2) - 
-						(Single)Mathf.Pow(traec[(shf + 5) * 2 + 1],2);
+		Single bx1 =  Mathf.Pow(traec[(shf + 4) * 2],2) - 
+						Mathf.Pow(traec[(shf + 6) * 2],2) + 
+						Mathf.Pow(traec[(shf + 4) * 2 + 1],2) - 
+						Mathf.Pow(traec[(shf + 6) * 2 + 1],2);
+		Single bx2 = 	Mathf.Pow(traec[(shf + 6) * 2],2) - 
+						Mathf.Pow(traec[(shf + 5) * 2],2) + 
+						Mathf.Pow(traec[(shf + 6) * 2 + 1],2) - 
+						Mathf.Pow(traec[(shf + 5) * 2 + 1],2);
 		Single xn1 = bx1 * (traec[(shf + 6) * 2 + 1] - traec[(shf + 5) * 2 + 1]) + bx2 * (traec[(shf + 6) * 2 + 1] - traec[(shf + 4) * 2 + 1]);
 		Single xn2 = bx1 * (traec[(shf + 5) * 2] - traec[(shf + 6) * 2]) + bx2 * (traec[(shf + 4) * 2] - traec[(shf + 6) * 2]);
 		// The circumcentre of the three track points, found with Cramer's rule on the
@@ -391,7 +391,7 @@ public class CarController : MonoBehaviour
 		Single y_centr = xn2/zn;
 		Single dx = x_centr - traec[(shf + 4) * 2];
 		Single dy = y_centr - traec[(shf + 4) * 2 + 1];
-		Single R_centr = (Single)Mathf.Sqrt((dx * dx + dy * dy));
+		Single R_centr = Mathf.Sqrt((dx * dx + dy * dy));
 		///////// склон
 		
 		Vector2 d1 = new Vector2(traec[(shf + 4) * 2] - x_centr, traec[(shf + 4) * 2 + 1] - y_centr);
@@ -412,7 +412,7 @@ public class CarController : MonoBehaviour
 		
 		Single Angle0 = GetAngle(vvod,d1);
 		
-		Single lDlin = (Single)Mathf.Sqrt((traec[(shf + 4) * 2] - traec[(shf + 6) * 2])*
+		Single lDlin = Mathf.Sqrt((traec[(shf + 4) * 2] - traec[(shf + 6) * 2])*
 							(traec[(shf + 4) * 2] - traec[(shf + 6) * 2]) +
 							(traec[(shf + 4) * 2 + 1] - traec[(shf + 6) * 2 + 1]) * 
 							(traec[(shf + 4) * 2 + 1] - traec[(shf + 6) * 2 + 1]));
@@ -445,7 +445,7 @@ public class CarController : MonoBehaviour
 						
 						Single sampleDx = x_centr - (carveX + wf - size/2);
 						Single sampleDy = y_centr - (carveZ + sf - size/2);
-						Single sampleRadius = (Single)Mathf.Sqrt(sampleDx * sampleDx + sampleDy * sampleDy);
+						Single sampleRadius = Mathf.Sqrt(sampleDx * sampleDx + sampleDy * sampleDy);
 						// The profile rises with the cube of the distance from the arc centreline,
 						// so the track bed stays flat and the sides climb steeply. At a 9 unit
 						// offset the height is 0.008 * 12 = 0.096.
@@ -479,7 +479,7 @@ public class CarController : MonoBehaviour
 						
 						Single sampleDx = x_centr - (carveX + wf - size/2);
 						Single sampleDy = y_centr - (carveZ + sf - size/2);
-						Single sampleRadius = (Single)Mathf.Sqrt(sampleDx * sampleDx + sampleDy * sampleDy);
+						Single sampleRadius = Mathf.Sqrt(sampleDx * sampleDx + sampleDy * sampleDy);
 						all_heights[position_,wf,sf] = 0.008f * (Mathf.Abs(sampleRadius - R_centr)/9f) * (Mathf.Abs(sampleRadius - R_centr)/9f) * (Mathf.Abs(sampleRadius - R_centr)/9f) * 12f;
 						if (all_heights[position_,wf,sf] < 0.005f){
 							all_heights[position_,wf,sf] = all_heights[position_,wf,sf] / 1.2f;
@@ -653,8 +653,8 @@ public class CarController : MonoBehaviour
 		Start_Block2.transform.position = new Vector3(3.95f, 18.3f, 119.89f);
 
 		if (mmn.GameStatus != 7){
-	   	Single dlinax = (Single)(traec[2] - traec[0]);
-	   Single dlinaz = (Single)(traec[3] - traec[1]);
+	   	Single dlinax = traec[2] - traec[0];
+	   Single dlinaz = traec[3] - traec[1];
 	   
 	   // Scales the direction from the first track point to the second so that its larger
 	   // component is exactly 2.1 units. For example, (4, 2) becomes (2.1, 1.05).
@@ -669,7 +669,7 @@ public class CarController : MonoBehaviour
 		
 		// Uses start_angles for the track selected in mmn.colorElement, which LoadTrack is called
 		// with from Update.
-		Single firstPointAngle = (Single)start_angles[mmn.colorElement] - (Single)90.0;
+		Single firstPointAngle = start_angles[mmn.colorElement] - 90f;
 	   
 	   if (firstPointAngle < 0)
 	   {
@@ -707,9 +707,9 @@ public class CarController : MonoBehaviour
 		
 			// Translate works in the object's local space by default, so these deltas only land on
 			// the target coordinates when the rival is not rotated.
-			Single xUFO = (Single)rival * 10 - T_G[mmn.choosenUFO - 1].transform.position.x;
-			Single yUFO = (Single)T_G[mmn.choosenUFO - 1].transform.position.y + 3f;
-			Single zUFO = (Single)5 - T_G[mmn.choosenUFO - 1].transform.position.z;
+			Single xUFO = rival * 10 - T_G[mmn.choosenUFO - 1].transform.position.x;
+			Single yUFO = T_G[mmn.choosenUFO - 1].transform.position.y + 3f;
+			Single zUFO = 5f - T_G[mmn.choosenUFO - 1].transform.position.z;
 				
 			T_G[mmn.choosenUFO - 1].transform.Translate(xUFO, yUFO, zUFO);
 			
@@ -751,8 +751,8 @@ public class CarController : MonoBehaviour
 		T_G[mmn.choosenUFO - 1].transform.position = new Vector3(x_0,y_0,z_0);
 		// rotation.x and rotation.z are quaternion components, not angles, so this only slightly
 		// straightens the tilt.
-		T_G[mmn.choosenUFO - 1].transform.Rotate(-(Single)T_G[mmn.choosenUFO - 1].transform.rotation.x, 
-					0, -(Single)T_G[mmn.choosenUFO - 1].transform.rotation.z);
+		T_G[mmn.choosenUFO - 1].transform.Rotate(-T_G[mmn.choosenUFO - 1].transform.rotation.x, 
+					0, -T_G[mmn.choosenUFO - 1].transform.rotation.z);
 		/// расчет рельефа
 		Relief(0);
 		Relief(1);
@@ -821,7 +821,7 @@ public class CarController : MonoBehaviour
 	/// </summary>
 	public Single GetAngle(Vector2 a, Vector2 b)
 	{
-    Single angle = (Single)Mathf.Atan2(b.y,b.x) - (Single)Mathf.Atan2(a.y,a.x);
+    Single angle = Mathf.Atan2(b.y,b.x) - Mathf.Atan2(a.y,a.x);
     return angle;
 	}
 	
@@ -906,17 +906,17 @@ public class CarController : MonoBehaviour
 			Single xs , ys, ws;
 			for (Int32 j = 5; j < carvedUpTo; j++)
 			{
-					xs = (Single)all_positions[j + 2,0];
-					ys = (Single)17;
-					ws = (Single)all_positions[j + 2,1];
+					xs = all_positions[j + 2,0];
+					ys = 17f;
+					ws = all_positions[j + 2,1];
 						
 			 		Vector3 position = new Vector3(xs, ys, ws);
 			 	
 			 		DestroyTerrain(position, 26f, j+2);
 					
-					xs = (Single)all_positions[j,0];
-					ys = (Single)17;
-					ws = (Single)all_positions[j,1];
+					xs = all_positions[j,0];
+					ys = 17f;
+					ws = all_positions[j,1];
 						
 			 		position = new Vector3(xs, ys, ws);
 					
@@ -954,8 +954,8 @@ public class CarController : MonoBehaviour
 					// Parks every obstacle in a row at z = 498, out of the way. DeformTerrain
 					// moves them back in as their track points are carved.
 					Barriers[q].transform.Translate(5 + q*6 - Barriers[q].transform.position.x, 
-					(Single)11.37 - Barriers[q].transform.position.y, 
-					(Single)498 - Barriers[q].transform.position.z	);
+					11.37f - Barriers[q].transform.position.y, 
+					498f - Barriers[q].transform.position.z	);
 				}
 			}
 			
@@ -1027,7 +1027,7 @@ public class CarController : MonoBehaviour
 	  // The per-frame movement is only measured once the history is full. The inner root covers x
 	  // and y, and z is added outside it, so the value is not a true distance.
 	  if (lastSpeps[9].y > 0){
-			VeloCar = (Single)Mathf.Sqrt((Single)Mathf.Sqrt((lastSpeps[0].x - lastSpeps[1].x) * (lastSpeps[0].x - lastSpeps[1].x) + 
+			VeloCar = Mathf.Sqrt(Mathf.Sqrt((lastSpeps[0].x - lastSpeps[1].x) * (lastSpeps[0].x - lastSpeps[1].x) + 
 			(lastSpeps[0].y - lastSpeps[1].y) * (lastSpeps[0].y - lastSpeps[1].y)) + 
 			(lastSpeps[0].z - lastSpeps[1].z) * (lastSpeps[0].z - lastSpeps[1].z));		
 		}
@@ -1090,7 +1090,7 @@ public class CarController : MonoBehaviour
 	 		{
 	 			// Set once per airborne spell. For example, 23 frames gives 23^1.17 / 100, about
 	 			// 0.39.
-	 			koefTorque1 = (Single)Mathf.Pow(holdingInAir,1.17f)/100f;
+	 			koefTorque1 = Mathf.Pow(holdingInAir,1.17f)/100f;
 	 			
 	 			// The sign follows the combination of roll and pitch so that the impulse turns
 	 			// against the tumble.
@@ -1227,7 +1227,7 @@ public class CarController : MonoBehaviour
 	}
 	if (youUFO != lastUFOspot){
 		for (Int32 i = lastUFOspot + 1; i <=  youUFO; i++){
-			UFOTimes[i] = (Single)Time.time;
+			UFOTimes[i] = Time.time;
 		}
 			lastUFOspot = youUFO;
 		}
@@ -1255,7 +1255,7 @@ public class CarController : MonoBehaviour
 	}
 	if (youPlayer > lastPlayerSpot){
 		for (Int32 i = lastPlayerSpot + 1; i <=  youPlayer; i++){
-			playerTimes[i] = (Single)Time.time;
+			playerTimes[i] = Time.time;
 		}
 			lastPlayerSpot = youPlayer;
 		}
@@ -1275,7 +1275,7 @@ public class CarController : MonoBehaviour
    	Single delta2 = all_positions[lastCrossed - 1,1] - all_positions[lastCrossed - 2,1];
    	if (all_positions[lastCrossed - 1,1] > 0 && all_positions[lastCrossed - 2,1] > 0){
    	// The segment's heading from the component ratio, in -90 to 90 degrees.
-   	Single sh_ = (Single)57.2957 * Mathf.Atan(delta1 / delta2) - 90f;
+   	Single sh_ = 57.2957f * Mathf.Atan(delta1 / delta2) - 90f;
    	
 	   if (sh_ < 0){
 	   		sh_ = 360 + sh_;
@@ -1407,7 +1407,7 @@ public class CarController : MonoBehaviour
    	}
    				
    	if (all_positions[lastCrossed,0] < 1){
-		timeonPoint = (Single)Time.time;
+		timeonPoint = Time.time;
    	}
    				
    if (diveInto == 1){
@@ -1419,18 +1419,18 @@ public class CarController : MonoBehaviour
    	
    			Single xs , ys, ws;
    			if (all_positions[lastCrossed + 2,0] > 1){
-			xs = (Single)all_positions[lastCrossed + 2,0];
-			ys = (Single)17;
-			ws = (Single)all_positions[lastCrossed + 2,1];
+			xs = all_positions[lastCrossed + 2,0];
+			ys = 17f;
+			ws = all_positions[lastCrossed + 2,1];
 				
 	 		Vector3 position = new Vector3(xs, ys, ws);
 	 	
 	 		DestroyTerrain(position, 26f, lastCrossed + 2);
 	 		}
 			
-			xs = (Single)all_positions[lastCrossed,0];
-			ys = (Single)17;
-			ws = (Single)all_positions[lastCrossed,1];
+			xs = all_positions[lastCrossed,0];
+			ys = 17f;
+			ws = all_positions[lastCrossed,1];
 				
 	 		Vector3 position2 = new Vector3(xs, ys, ws);
 						
@@ -1439,26 +1439,26 @@ public class CarController : MonoBehaviour
    			Director = 1;
    		lastWritten++;   		
     	lastCrossed = lastCrossed + 1;
-    		timeonPoint = (Single)Time.time;
+    		timeonPoint = Time.time;
     		Int32 zoneBase = mmn.colorElement * 15;
     		// SpecialParts holds 5 values per timed zone, three zones per track: end point, start
     		// point, target time, exit time and entry time. Beating the target by more than 8%
     		// earns a bonus, and being slower costs points.
     		for (Int32 i = 0; i < 3; i++){
     		if (SpecialParts[zoneBase + i * 5 + 1] == lastWritten){
-    			SpecialParts[zoneBase + i * 5 + 4] = (Single)Time.time;
+    			SpecialParts[zoneBase + i * 5 + 4] = Time.time;
     			SpecialPartsSign = 1;
     		}
     		if (SpecialParts[zoneBase + i * 5] == lastWritten){
-    			SpecialParts[zoneBase + i * 5 + 3] = (Single)Time.time;
+    			SpecialParts[zoneBase + i * 5 + 3] = Time.time;
     			if (SpecialParts[zoneBase + i * 5 + 3] - SpecialParts[zoneBase + i * 5 + 4] > SpecialParts[zoneBase + i * 5 + 2]){
     				// The penalty is twice the seconds over the target. For example, 14.1 s
     				// against 12.1 gives -4.
-    				ScoreRace -= (Int32)Mathf.RoundToInt(SpecialParts[zoneBase + i * 5 + 3] - SpecialParts[zoneBase + i * 5 + 4] - SpecialParts[zoneBase + i * 5 + 2]) * 2;
+    				ScoreRace -= Mathf.RoundToInt(SpecialParts[zoneBase + i * 5 + 3] - SpecialParts[zoneBase + i * 5 + 4] - SpecialParts[zoneBase + i * 5 + 2]) * 2;
     				SpecialPartsSign = 0;
     			}
     		if (SpecialParts[zoneBase + i * 5 + 3] - SpecialParts[zoneBase + i * 5 + 4] < SpecialParts[zoneBase + i * 5 + 2] * 0.92f){
-    				ScoreRace += (Int32)Mathf.RoundToInt(SpecialParts[zoneBase + i * 5 + 4] - SpecialParts[zoneBase + i * 5 + 3] + SpecialParts[zoneBase + i * 5 + 2]) * 2;
+    				ScoreRace += Mathf.RoundToInt(SpecialParts[zoneBase + i * 5 + 4] - SpecialParts[zoneBase + i * 5 + 3] + SpecialParts[zoneBase + i * 5 + 2]) * 2;
     				SpecialPartsSign = 0;
     			}
     			break;
@@ -1473,9 +1473,9 @@ public class CarController : MonoBehaviour
     			
 				// The mirror index 2 * lastWritten - lastCrossed re-carves the point that lies as
 				// far behind as the car's offset ahead.
-				xs = (Single)all_positions[2 * lastWritten - lastCrossed,0];
-				ys = (Single)17;
-				ws = (Single)all_positions[2 * lastWritten - lastCrossed,1];
+				xs = all_positions[2 * lastWritten - lastCrossed,0];
+				ys = 17f;
+				ws = all_positions[2 * lastWritten - lastCrossed,1];
 				
    	    		Vector3 position3 = new Vector3(xs, ys, ws);
    	    		DestroyTerrain(position3, 20f, 2 * lastWritten - lastCrossed);
@@ -1483,16 +1483,16 @@ public class CarController : MonoBehaviour
    			
    			lastWritten = lastWritten - 1; 
    			lastCrossed = lastCrossed - 1;
-    		timeonPoint = (Single)Time.time;
+    		timeonPoint = Time.time;
     		
     		if (lastCrossed > 2 * lastWritten){
     			// When the offset exceeds the mirror range, the 1900 block (its two sectors plus
     			// 2) is carved again.
     			for (Int32 i = 0; i < (sectors_[1900] + sectors_[1901] + 2); i++ ){
     			Single xs , ys, ws;
-    			xs = (Single)all_positions[1900 + i,0];
-				ys = (Single)17;
-				ws = (Single)all_positions[1900 + i,1];
+    			xs = all_positions[1900 + i,0];
+				ys = 17f;
+				ws = all_positions[1900 + i,1];
 				
    	    		Vector3 position3 = new Vector3(xs, ys, ws);
    	    		DestroyTerrain(position3, 20f, 1900 + i);
@@ -1537,21 +1537,21 @@ public class CarController : MonoBehaviour
 	    
 	    for (Int32 hh = firstCarve; hh < firstCarve + sectors_[nearest_] + 1; hh++){
 	    
-	    xs = (Single)all_positions[hh + 2,0];
-	    ys = (Single)17;
-	    ws = (Single)all_positions[hh + 2,1];
+	    xs = all_positions[hh + 2,0];
+	    ys = 17f;
+	    ws = all_positions[hh + 2,1];
 	    
 	    Vector3 position1 = new Vector3(xs, ys, ws);
 	    
 	    DestroyTerrain(position1, 26f, hh + 2);
 
-					xs = (Single)all_positions[hh,0];
-					ys = (Single)17;
-					ws = (Single)all_positions[hh,1];
+					xs = all_positions[hh,0];
+					ys = 17f;
+					ws = all_positions[hh,1];
 						
 			 		Vector3 position = new Vector3(xs, ys, ws);
 			 		
-			 		lastCrossed = (Int32)hh;
+			 		lastCrossed = hh;
 					if (nearest_ == 4){
 					lastWritten = 0;
 					}
@@ -1561,12 +1561,12 @@ public class CarController : MonoBehaviour
 	    
 	    nearest_ = nearest_ + 1;
 	    
-	    timeonPoint = (Single)Time.time;
+	    timeonPoint = Time.time;
 
 		// On the first point the start block turns 180 degrees, behind the car.
 		if (nearest_ == 1)
    		{
-	   		Single firstPointAngle = Start_Block.transform.eulerAngles.y - (Single)180.0;
+	   		Single firstPointAngle = Start_Block.transform.eulerAngles.y - 180f;
 
 	   			if (firstPointAngle < 0)
 		   		{
@@ -1591,7 +1591,7 @@ public class CarController : MonoBehaviour
 		// below zeroes it out.
 		Vector3 normalizedVelocity = rigidbody.velocity * (1 / speed);
 		
-		Single angle = -(Single)Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalizedVelocity, localVelocity).y, -1f, 1f));
+		Single angle = -Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalizedVelocity, localVelocity).y, -1f, 1f));
 		// The slip angle is normalised to the steering range, with 0.017453292 converting degrees
 		// to radians.
 		Single angleDeg = angle / (wheels[0].maxSteeringAngle * 0.017453292f);
@@ -1602,7 +1602,7 @@ public class CarController : MonoBehaviour
 		Single targetSteering = 0f;
 		// set steering target:
 		
-		Int32 roll = (Int32)UnityEngine.Random.Range (1, 10);
+		Int32 roll = UnityEngine.Random.Range (1, 10);
 		// Above 90 condition steering always works. Lower values, with a random roll from 1 to 9,
 		// sometimes ignore the keys; at 50 condition steering works only when the roll is 5 or
 		// less.
@@ -1648,7 +1648,7 @@ public class CarController : MonoBehaviour
 	  // measure as above; lastStep keeps the latest single step.
 	  for (Int32 ij = 0; ij < 9; ij++){
 		if (lastSteps[ij+1].y > 0){
-			mvd_ += (Single)Mathf.Sqrt((Single)Mathf.Sqrt((lastSteps[ij].x - lastSteps[ij+1].x) * (lastSteps[ij].x - lastSteps[ij+1].x) + 
+			mvd_ += Mathf.Sqrt(Mathf.Sqrt((lastSteps[ij].x - lastSteps[ij+1].x) * (lastSteps[ij].x - lastSteps[ij+1].x) + 
 			(lastSteps[ij].y - lastSteps[ij+1].y) * (lastSteps[ij].y - lastSteps[ij+1].y)) + 
 			(lastSteps[ij].z - lastSteps[ij+1].z) * (lastSteps[ij].z - lastSteps[ij+1].z));		
 		}
@@ -1746,7 +1746,7 @@ public class CarController : MonoBehaviour
 	            
 	          brake = 0;
 	          
-	          TimeLockHelper = (Single)Time.time;
+	          TimeLockHelper = Time.time;
 	          WherePush = 0;
 	        }
 	        else if (drivetrain.slipRatio < 0.2f)
@@ -1782,7 +1782,7 @@ public class CarController : MonoBehaviour
 	            
 	          throttle = 0;
 	          throttleInput -= Time.deltaTime / throttleTime;
-	          TimeLockHelper = (Single)Time.time;
+	          TimeLockHelper = Time.time;
 	          WherePush = 1;
 	        }
 	        else if (drivetrain.slipRatio < 0.2f)
@@ -1798,10 +1798,10 @@ public class CarController : MonoBehaviour
 	        // its value.
 	        if (mmn.CarCondition < 70){
 	        	if (brake == 0){
-	        		throttle = throttle * (Single)mmn.CarCondition/100f;
+	        		throttle = throttle * mmn.CarCondition/100f;
 	        	}
 	        	if (throttle == 0){
-	        		brake = brake * (Single)mmn.CarCondition/100f;
+	        		brake = brake * mmn.CarCondition/100f;
 	        	}
 	        }
 	
@@ -1810,10 +1810,10 @@ public class CarController : MonoBehaviour
 
 	        switch (mmn.choosenCar){
 	        
-	        	case 1: throttleInput = Mathf.Clamp(throttleInput, (Single)(-1.4), (Single)1.4); break;
-	        	case 2: throttleInput = Mathf.Clamp(throttleInput, (Single)(-1.55), (Single)1.55); break;
-	        	case 3: throttleInput = Mathf.Clamp(throttleInput, (Single)(-1.9), (Single)1.9); break;
-	        	case 4: throttleInput = Mathf.Clamp(throttleInput, (Single)(-1.7), (Single)1.7); break;
+	        	case 1: throttleInput = Mathf.Clamp(throttleInput, -1.4f, 1.4f); break;
+	        	case 2: throttleInput = Mathf.Clamp(throttleInput, -1.55f, 1.55f); break;
+	        	case 3: throttleInput = Mathf.Clamp(throttleInput, -1.9f, 1.9f); break;
+	        	case 4: throttleInput = Mathf.Clamp(throttleInput, -1.7f, 1.7f); break;
 		    }
        }
        
@@ -1832,13 +1832,13 @@ public class CarController : MonoBehaviour
         drivetrain.throttleInput = throttleInput;
         if (Input.GetKeyDown(KeyCode.A))
         {
-        	lastShiftTime = (Single)Time.time;
+        	lastShiftTime = Time.time;
           drivetrain.ShiftUp();
         }
         
         if (Input.GetKeyDown(KeyCode.Z))
         {
-        	lastShiftTime = (Single)Time.time;
+        	lastShiftTime = Time.time;
           drivetrain.ShiftDown();
         }
         
@@ -2529,7 +2529,7 @@ public class CarController : MonoBehaviour
     public GameObject Zamok;
 	
 	public Single TimeAnchor = 0f;
-	private Single PreviousH = (Single)18.25;
+	private Single PreviousH = 18.25f;
 	private Single delta_ = 3;
 	/// <summary>
 	/// Kept points per arc for the main chain, with the 1900 block's counts from index 1900.

@@ -78,7 +78,7 @@ public class mManager : MonoBehaviour {
      			// The file holds records of three lines each (name, time, points). linesRead counts
      			// lines read, so linesRead/3 is the record index. Line 5, for example, gives 5/3 =
      			// 1, so it goes into rPoints[1].
-     			if (linesRead %3 == 0) rNames[linesRead++/3]  = System.Convert.ToString(theReader.ReadLine());
+     			if (linesRead %3 == 0) rNames[linesRead++/3]  = theReader.ReadLine();
      			// The three checks run one after another in a single pass, so one loop iteration
      			// can read up to three lines. If the file ends partway through a record, ReadLine
      			// returns null and the conversion or Substring call throws.
@@ -312,8 +312,8 @@ public class mManager : MonoBehaviour {
 		        // width/800 and height/540. For example, 640x480 gives min(0.8, 0.889) = 0.8,
 		        // which falls into the 0.7 band and uses font size 10.
 		        if (w_<800 || h_<500) {
-		         kf_comp = (float)w_/800f;
-		         if ((float)h_ /540f < kf_comp) kf_comp = ((float)h_ /540f);
+		         kf_comp = w_/800f;
+		         if (h_ /540f < kf_comp) kf_comp = h_ /540f;
 			     if (kf_comp>0.8f) {	IntText.fontSize = 11;
 	         				        NudeText.fontSize = 11;
 	         				        NText.fontSize = 11;
@@ -339,7 +339,7 @@ public class mManager : MonoBehaviour {
 		        }
 					
      			 //w_ - screen resolution
-		         helpFontSize = (int)(((float)(Screen.width-800+(Screen.height-500)))/200f)*2+12;
+		         helpFontSize = (int)((Screen.width-800+(Screen.height-500))/200f)*2+12;
 		         IntText3.fontSize = helpFontSize;
 				 // This centres the 750x500 menu and scales it by kf_comp. Every child rect below
 				 // is local to this group.
