@@ -128,10 +128,6 @@ public class CarController : MonoBehaviour
 		// takes [h_index, w_index].
 		float[,] modHeights = terr.terrainData.GetHeights(xBase, yBase, width, height);
 		
-		// Computed here but not read anywhere below.
-		float destroyPower = craterSizeInMeters/3f/terr.terrainData.size.y;	
-		float h, h1, h2, hIntegral;
-		float h0= 255.0f;
 		for (Int32 h_index = 0; h_index < height; h_index++)
 		{
 			for (Int32 w_index = 0; w_index < width; w_index++)
@@ -150,7 +146,6 @@ public class CarController : MonoBehaviour
 				// all_heights is indexed [point, x, z], the transpose of modHeights, and the loops
 				// rely on the block fitting inside its 30 x 30 profile.
 				if (all_heights[ii,w_index,h_index] < 0.048f){
-						h0 = modHeights[h_index,w_index];
 						// Inside the block carved for the previous point, a sample is only ever
 						// lowered, so overlapping craters keep the deepest value. Outside it, or
 						// when ii is negative, the sample is overwritten.
@@ -821,8 +816,7 @@ public class CarController : MonoBehaviour
 	/// </summary>
 	public Single GetAngle(Vector2 a, Vector2 b)
 	{
-    Single angle = Mathf.Atan2(b.y,b.x) - Mathf.Atan2(a.y,a.x);
-    return angle;
+    return Mathf.Atan2(b.y,b.x) - Mathf.Atan2(a.y,a.x);
 	}
 	
 	/// <summary>
@@ -903,22 +897,13 @@ public class CarController : MonoBehaviour
 					carvedUpTo = lastWritten;
 				}
 			
-			Single xs , ys, ws;
 			for (Int32 j = 5; j < carvedUpTo; j++)
 			{
-					xs = all_positions[j + 2,0];
-					ys = 17f;
-					ws = all_positions[j + 2,1];
-						
-			 		Vector3 position = new Vector3(xs, ys, ws);
+			 		Vector3 position = new Vector3(all_positions[j + 2,0], 17f, all_positions[j + 2,1]);
 			 	
 			 		DestroyTerrain(position, 26f, j+2);
 					
-					xs = all_positions[j,0];
-					ys = 17f;
-					ws = all_positions[j,1];
-						
-			 		position = new Vector3(xs, ys, ws);
+			 		position = new Vector3(all_positions[j,0], 17f, all_positions[j,1]);
 					
 			 		DestroyTerrain(position, 20f, j);
 			}			
@@ -1417,22 +1402,13 @@ public class CarController : MonoBehaviour
    if (all_positions[lastCrossed,0] > 1 || pointing > pointing3){
    	if (pointing > pointing2){
    	
-   			Single xs , ys, ws;
    			if (all_positions[lastCrossed + 2,0] > 1){
-			xs = all_positions[lastCrossed + 2,0];
-			ys = 17f;
-			ws = all_positions[lastCrossed + 2,1];
-				
-	 		Vector3 position = new Vector3(xs, ys, ws);
+	 		Vector3 position = new Vector3(all_positions[lastCrossed + 2,0], 17f, all_positions[lastCrossed + 2,1]);
 	 	
 	 		DestroyTerrain(position, 26f, lastCrossed + 2);
 	 		}
 			
-			xs = all_positions[lastCrossed,0];
-			ys = 17f;
-			ws = all_positions[lastCrossed,1];
-				
-	 		Vector3 position2 = new Vector3(xs, ys, ws);
+	 		Vector3 position2 = new Vector3(all_positions[lastCrossed,0], 17f, all_positions[lastCrossed,1]);
 						
 			DestroyTerrain(position2, 20f, lastCrossed);
 			
@@ -1469,15 +1445,10 @@ public class CarController : MonoBehaviour
    			   				
    			if (lastCrossed <= 2 * lastWritten)
    				{
-				Single xs , ys, ws;
     			
 				// The mirror index 2 * lastWritten - lastCrossed re-carves the point that lies as
 				// far behind as the car's offset ahead.
-				xs = all_positions[2 * lastWritten - lastCrossed,0];
-				ys = 17f;
-				ws = all_positions[2 * lastWritten - lastCrossed,1];
-				
-   	    		Vector3 position3 = new Vector3(xs, ys, ws);
+   	    		Vector3 position3 = new Vector3(all_positions[2 * lastWritten - lastCrossed,0], 17f, all_positions[2 * lastWritten - lastCrossed,1]);
    	    		DestroyTerrain(position3, 20f, 2 * lastWritten - lastCrossed);
 				}
    			
@@ -1489,12 +1460,7 @@ public class CarController : MonoBehaviour
     			// When the offset exceeds the mirror range, the 1900 block (its two sectors plus
     			// 2) is carved again.
     			for (Int32 i = 0; i < (sectors_[1900] + sectors_[1901] + 2); i++ ){
-    			Single xs , ys, ws;
-    			xs = all_positions[1900 + i,0];
-				ys = 17f;
-				ws = all_positions[1900 + i,1];
-				
-   	    		Vector3 position3 = new Vector3(xs, ys, ws);
+   	    		Vector3 position3 = new Vector3(all_positions[1900 + i,0], 17f, all_positions[1900 + i,1]);
    	    		DestroyTerrain(position3, 20f, 1900 + i);
     			}
     		}
@@ -1524,8 +1490,6 @@ public class CarController : MonoBehaviour
 	  {
 	    if (nearest_ < 40){
 	    
-	    Single xs , ys, ws;
-	    
 	    Int32 firstCarve = 0;
 	    // The first carve index of this segment is the total of the earlier sector counts, with
 	    // one extra per sector for its end point.
@@ -1536,20 +1500,11 @@ public class CarController : MonoBehaviour
 
 	    
 	    for (Int32 hh = firstCarve; hh < firstCarve + sectors_[nearest_] + 1; hh++){
-	    
-	    xs = all_positions[hh + 2,0];
-	    ys = 17f;
-	    ws = all_positions[hh + 2,1];
-	    
-	    Vector3 position1 = new Vector3(xs, ys, ws);
+	    Vector3 position1 = new Vector3(all_positions[hh + 2,0], 17f, all_positions[hh + 2,1]);
 	    
 	    DestroyTerrain(position1, 26f, hh + 2);
 
-					xs = all_positions[hh,0];
-					ys = 17f;
-					ws = all_positions[hh,1];
-						
-			 		Vector3 position = new Vector3(xs, ys, ws);
+			 		Vector3 position = new Vector3(all_positions[hh,0], 17f, all_positions[hh,1]);
 			 		
 			 		lastCrossed = hh;
 					if (nearest_ == 4){
@@ -1703,13 +1658,6 @@ public class CarController : MonoBehaviour
 		// Accelerate/brake if speed is less than maximum
 		if (maximoSpeed > rigidbody.velocity.magnitude)
 		{
-			// These three values are computed but never used.
-			if (mmn.CarCondition < 100) {
-			Single rashlock = 1 + 1f * (100f - mmn.CarCondition)/50f;
-			Single forkiller = 10 + 10f * (100f - mmn.CarCondition)/50f;
-			Single moklock = 0.5f + 0.5f * (100f - mmn.CarCondition)/50f;
-			}
-			
 			bool accel = Input.GetKey(KeyCode.UpArrow);
 			bool back = Input.GetKey(KeyCode.DownArrow);
 			
