@@ -1547,9 +1547,8 @@ public class CarController : MonoBehaviour
 		Vector3 normalizedVelocity = rigidbody.velocity * (1 / speed);
 		
 		Single angle = -Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalizedVelocity, localVelocity).y, -1f, 1f));
-		// The slip angle is normalised to the steering range, with 0.017453292 converting degrees
-		// to radians.
-		Single angleDeg = angle / (wheels[0].maxSteeringAngle * 0.017453292f);
+		// The slip angle is normalised to the steering range.
+		Single angleDeg = angle / (wheels[0].maxSteeringAngle * Mathf.Deg2Rad);
 		
 		if (speed < 1f)
 			angleDeg = 0f;

@@ -334,6 +334,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float PI = (float)Math.PI;
+        public const float Deg2Rad = 0.0174532924f;
         public const float Rad2Deg = 57.29578f;
 
         public static float Abs(float f) { return Math.Abs(f); }
