@@ -254,9 +254,6 @@ public class AudiDamage : MonoBehaviour
 			Vector3 scaledVertices =  Vector3.Scale(originVertices[j], transform.localScale);
 			Vector3 vertexWorldPosition = meshfilters[i].transform.position + (meshfilters[i].transform.rotation* scaledVertices);
 			Vector3 vertexToOrigin = vertexWorldPosition- originPos;
-			Vector3 vertexToForceApplication = transform.position- vertexWorldPosition;
-			// This value is never read later.
-			vertexToForceApplication.y =0.5f;
 			
 	
 			if (vertexToOrigin.sqrMagnitude-sqrDemRange < lastdemPos) {
