@@ -1540,13 +1540,13 @@ public class CarController : MonoBehaviour
 		
 		
 		// get car info:
-		Vector3 localVelocity = transform.forward;
+		Vector3 carForward = transform.forward;
 		Single speed = rigidbody.velocity.magnitude;
 		// At speed 0 this divides by zero. The resulting NaNs reach angleDeg only where the check
 		// below zeroes it out.
 		Vector3 normalizedVelocity = rigidbody.velocity * (1 / speed);
 		
-		Single angle = -Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalizedVelocity, localVelocity).y, -1f, 1f));
+		Single angle = -Mathf.Asin(Mathf.Clamp(Vector3.Cross(normalizedVelocity, carForward).y, -1f, 1f));
 		// The slip angle is normalised to the steering range.
 		Single angleDeg = angle / (wheels[0].maxSteeringAngle * Mathf.Deg2Rad);
 		
