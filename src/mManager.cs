@@ -466,12 +466,12 @@ public class mManager : MonoBehaviour {
                     // Both branches draw the same buttons and do the same thing. At kf_comp 0.6 or
                     // less the IntText style is used and the button size is multiplied by 0.9.
                     // Track button i sets colorElement = i, so it selects results file i+1.
-                    if ((kf_comp> 0.6f) && GUI.Button(new Rect(ix, this.curPage == 1 ? iy_-15* kf_comp : iy_-15* kf_comp, 32* rD_, 32 * rD_),""+(i+1) ))  {
+                    if ((kf_comp> 0.6f) && GUI.Button(new Rect(ix, iy_-15* kf_comp, 32* rD_, 32 * rD_),""+(i+1) ))  {
 					              	      		isPrizeVisible = false;
 					              	      		colorElement = i; 
 					              	     	rsl_table();
 					 }
-					    else if ((kf_comp <= 0.6f) && GUI.Button(new Rect(ix, this.curPage == 1 ? iy_-15* kf_comp : iy_-15* kf_comp, 32 *rD_, 32 * rD_),""+(i+1), IntText))  {
+					    else if ((kf_comp <= 0.6f) && GUI.Button(new Rect(ix, iy_-15* kf_comp, 32 *rD_, 32 * rD_),""+(i+1), IntText))  {
 					              	      		isPrizeVisible = false;
 					              	      		colorElement = i; 
 					              	     	rsl_table();
